@@ -1,0 +1,646 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using TMPro;
+using UnityEngine;
+
+public class LocalizationScript : MonoBehaviour
+{
+    private GameManager gm;
+
+    public bool WriteTasks;
+    public bool WriteMenu;
+    public bool WriteStatsPage;
+    public bool WriteGM;
+    public bool WriteTaskBar;
+
+    public Transform TasksContainer;
+    public Transform taskBarContainer;
+    public Transform mainMenuContainer;
+    public Transform statSource;
+
+    public List<string> mainMenuList;
+    public List<string> newMainMenuList;
+
+    public List<string> taskBarList;
+    public List<string> newTaskBarList;
+
+    public List<string> mainTasksList;
+    public List<string> subTasksList;
+    public List<string> infoList;
+    public List<string> logList;
+    public List<string> statList;
+
+    public List<string> newMainTasksList;
+    public List<string> newSubTasksList;
+    public List<string> newInfoList;
+    public List<string> newLogList;
+    public List<string> newStatList;
+
+    public List<string> GMList;
+    public List<string> newGMList;
+
+    public TextAsset TEV3TextAsset;
+    public TextAsset sTTextAsset;
+    public TextAsset iTextAsset;
+    public TextAsset lTextAsset;
+
+    public TextAsset StatTextAsset;
+
+    public TextAsset MenuTextAsset;
+    public TextAsset TaskBarTextAsset;
+
+    public TextAsset GMTextAsset;
+
+    public string GMPath;
+
+
+    public string MainTasksPath;
+    public string SubTasksPath;
+    public string InfoPath;
+    public string LogPath;
+    public string MainMenuPath;
+    public string TaskBarPath;
+
+
+    // Start is called before the first frame update
+    void Start()
+    {
+        gm = FindObjectOfType<GameManager>();
+        if (WriteTasks)
+        {
+            WriteTEV3ToTextAsset();
+        }
+        if (WriteMenu)
+        {
+            WriteMenuToTextAsset();
+        }
+        if (WriteTaskBar)
+        {
+            WriteTaskBarToTextAsset();
+        }
+        if (WriteGM)
+        {
+            WriteGMToTextAsset();
+        }
+        if (WriteStatsPage)
+        {
+            WriteStatsToTextAsset();
+        }
+    }
+
+    void WriteStatsToTextAsset()
+    {
+        CreateStatsDictionary(StatTextAsset);
+
+        if (statList.Count > 0)
+        {
+            int lC = 0;
+            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/StatsPage.csv");
+            File.AppendAllText("Assets/Resources/Lang2/StatsPage.csv", Environment.NewLine);
+            string[] t = new string[(newStatList.Count + sT.Length)];
+            for (int l = 0; l < sT.Length; l++)
+            {
+                t[l] = sT[l];
+                Debug.Log(sT[l]);
+            }
+            for (int i = sT.Length; i < t.Length; i++)
+            {
+                t[i] = newStatList[lC];
+                lC++;
+            }
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/StatsPage.csv", t);
+        }
+    }
+    void WriteTEV3ToTextAsset()
+    {
+        CreateMainTasksDictionary(TEV3TextAsset, sTTextAsset, iTextAsset, lTextAsset);
+
+        if (newMainTasksList.Count > 0)
+        {
+            int lC = 0;
+            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/MainTasks.csv");
+            File.AppendAllText("Assets/Resources/Lang2/MainTasks.csv", Environment.NewLine);
+            string[] t = new string[(newMainTasksList.Count + sT.Length)];
+            for (int l = 0; l < sT.Length; l++)
+            {
+                t[l] = sT[l];
+                Debug.Log(sT[l]);
+            }
+            for (int i = sT.Length; i < t.Length; i++)
+            {
+                t[i] = newMainTasksList[lC];
+                lC++;
+            }
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/MainTasks.csv", t);
+        }
+        if (newSubTasksList.Count > 0)
+        {
+            int lC = 0;
+            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/SubTasks.csv");
+            File.AppendAllText("Assets/Resources/Lang2/SubTasks.csv", Environment.NewLine);
+            string[] t = new string[(newSubTasksList.Count + sT.Length)];
+            for (int l = 0; l < sT.Length; l++)
+            {
+                t[l] = sT[l];
+                Debug.Log(sT[l]);
+            }
+            for (int i = sT.Length; i < t.Length; i++)
+            {
+                t[i] = newSubTasksList[lC];
+                lC++;
+            }
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/SubTasks.csv", t);
+        }
+        if (newInfoList.Count > 0)
+        {
+            int lc = 0;
+            string[] st = File.ReadAllLines("Assets/Resources/Lang2/Info.csv");
+            File.AppendAllText("Assets/Resources/Lang2/Info.csv", Environment.NewLine);
+            string[] tt = new string[(newInfoList.Count + st.Length)];
+            for (int l = 0; l < st.Length; l++)
+            {
+                tt[l] = st[l];
+                Debug.Log(st[l]);
+            }
+            for (int i = st.Length; i < tt.Length; i++)
+            {
+                tt[i] = newInfoList[lc];
+                lc++;
+            }
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/Info.csv", tt);
+        }
+        if (newLogList.Count > 0)
+        {
+            int lc = 0;
+            string[] st = File.ReadAllLines("Assets/Resources/Lang2/Log.csv");
+            File.AppendAllText("Assets/Resources/Lang2/Log.csv", Environment.NewLine);
+            string[] tt = new string[(newLogList.Count + st.Length)];
+            for (int l = 0; l < st.Length; l++)
+            {
+                tt[l] = st[l];
+                Debug.Log(st[l]);
+            }
+            for (int i = st.Length; i < tt.Length; i++)
+            {
+                tt[i] = newLogList[lc];
+                lc++;
+            }
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/Log.csv", tt);
+        }
+    }
+    void WriteGMToTextAsset()
+    {
+        CreateGMDictionary(GMTextAsset);
+
+        if (newGMList.Count > 0)
+        {
+            int lC = 0;
+            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/GM.csv");
+            File.AppendAllText("Assets/Resources/Lang2/GM.csv", Environment.NewLine);
+            string[] t = new string[(newGMList.Count + sT.Length)];
+            for (int l = 0; l < sT.Length; l++)
+            {
+                t[l] = sT[l];
+                Debug.Log(sT[l]);
+            }
+            for (int i = sT.Length; i < t.Length; i++)
+            {
+                t[i] = newGMList[lC];
+                lC++;
+            }
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/GM.csv", t);
+        }
+    }
+    void WriteMenuToTextAsset()
+    {
+        CreateMainMenuDictionary(MenuTextAsset);
+        if (newMainMenuList.Count > 0)
+        {
+            int lC = 0;
+            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/MainMenu.csv");
+            File.AppendAllText("Assets/Resources/Lang2/MainMenu.csv", Environment.NewLine);
+            string[] t = new string[(newMainMenuList.Count + sT.Length)];
+            for (int l = 0; l < sT.Length; l++)
+            {
+                t[l] = sT[l];
+                Debug.Log(sT[l]);
+            }
+            for (int i = sT.Length; i < t.Length; i++)
+            {
+                t[i] = newMainMenuList[lC];
+                lC++;
+            }
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/MainMenu.csv", t);
+        }
+    }
+    void WriteTaskBarToTextAsset()
+    {
+       
+        CreateTaskBarDictionary(TaskBarTextAsset);
+        if (newTaskBarList.Count > 0)
+        {
+            int lC = 0;
+            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/TaskBarStatic.csv");
+            File.AppendAllText("Assets/Resources/Lang2/TaskBarStatic.csv", Environment.NewLine);
+            string[] t = new string[(newTaskBarList.Count + sT.Length)];
+            for (int l = 0; l < sT.Length; l++)
+            {
+                t[l] = sT[l];
+                Debug.Log(sT[l]);
+            }
+            for (int i = sT.Length; i < t.Length; i++)
+            {
+                t[i] = newTaskBarList[lC];
+                lC++;
+            }
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/TaskBarStatic.csv", t);
+        }
+    }
+    private void CreateStatsDictionary(TextAsset t)
+    {
+        statList = new List<string>();
+
+        ReadStats(statSource);
+
+        newStatList = new List<string>();
+        string[] mtasksArray = t.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        if (mtasksArray.Length == 1)
+        {
+            for (int i = 0; i < statList.Count; i++)
+            {
+                newStatList.Add(statList[i]);
+            }
+            return;
+        }
+        if (statList.Count >= (mtasksArray.Length))
+        {
+            for (int i = (mtasksArray.Length - 1); i < statList.Count; i++)
+            {
+                newStatList.Add(statList[i]);
+            }
+        }
+        else if (statList.Count < (mtasksArray.Length - 1))
+        {
+            List<string> joinList = new List<string>();
+            foreach (var s in mtasksArray)
+            {
+                string[] mainTaskParts = s.Split(';');
+                joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
+            }
+            for (int i = 0; i < statList.Count; i++)
+            {
+                for (int j = 0; j < joinList.Count; j++)
+                {
+                    if (statList[i] == joinList[i])
+                    {
+                        newStatList.Add(statList[i]);
+                    }
+                }
+            }
+        }
+    }
+    private void CreateTaskBarDictionary(TextAsset t)
+    {
+        taskBarList = new List<string>();
+
+        ReadTaskBar(taskBarContainer);
+
+        newTaskBarList = new List<string>();
+        string[] mtasksArray = t.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        if (mtasksArray.Length == 1)
+        {
+            for (int i = 0; i < taskBarList.Count; i++)
+            {
+                newTaskBarList.Add(taskBarList[i]);
+            }
+            return;
+        }
+        if (taskBarList.Count >= (mtasksArray.Length))
+        {
+            for (int i = (mtasksArray.Length - 1); i < taskBarList.Count; i++)
+            {
+                newTaskBarList.Add(taskBarList[i]);
+            }
+        }
+        else if (taskBarList.Count < (mtasksArray.Length - 1))
+        {
+            List<string> joinList = new List<string>();
+            foreach (var s in mtasksArray)
+            {
+                string[] mainTaskParts = s.Split(';');
+                joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
+            }
+            for (int i = 0; i < taskBarList.Count; i++)
+            {
+                for (int j = 0; j < joinList.Count; j++)
+                {
+                    if (taskBarList[i] == joinList[i])
+                    {
+                        newTaskBarList.Add(taskBarList[i]);
+                    }
+                }
+            }
+        }
+    }
+    public void CreateMainMenuDictionary(TextAsset t)
+    {
+        mainMenuList = new List<string>();
+
+        ReadTextMenu(mainMenuContainer);
+
+        newMainMenuList = new List<string>();
+        string[] mtasksArray = t.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        if (mtasksArray.Length == 1)
+        {
+            for (int i = 0; i < mainMenuList.Count; i++)
+            {
+                newMainMenuList.Add(mainMenuList[i]);
+            }
+            return;
+        }
+        if (mainMenuList.Count >= (mtasksArray.Length))
+        {
+            for (int i = (mtasksArray.Length - 1); i < mainMenuList.Count; i++)
+            {
+                newMainMenuList.Add(mainMenuList[i]);
+            }
+        }
+        else if (mainMenuList.Count < (mtasksArray.Length - 1))
+        {
+            List<string> joinList = new List<string>();
+            foreach (var s in mtasksArray)
+            {
+                string[] mainTaskParts = s.Split(';');
+                joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
+            }
+            for (int i = 0; i < mainMenuList.Count; i++)
+            {
+                for (int j = 0; j < joinList.Count; j++)
+                {
+                    if (mainMenuList[i] == joinList[i])
+                    {
+                        newMainMenuList.Add(mainMenuList[i]);
+                    }
+                }
+            }
+        }
+    }
+    public void CreateMainTasksDictionary(TextAsset mt, TextAsset st, TextAsset inf, TextAsset l)
+    {
+        mainTasksList = new List<string>();
+        subTasksList = new List<string>();
+        infoList = new List<string>();
+        logList = new List<string>();
+
+        ReadTEV3(TasksContainer);
+
+        newMainTasksList = new List<string>();
+        newSubTasksList = new List<string>();
+        newInfoList = new List<string>();
+        newLogList = new List<string>();
+
+        string[] mtasksArray = mt.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        string[] stasksArray = st.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        string[] infoArray = inf.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        string[] logArray = l.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+
+        if (mtasksArray.Length == 1)
+        {
+            for (int i = 0; i < mainTasksList.Count; i++)
+            {
+                newMainTasksList.Add(mainTasksList[i]);
+            }
+        }
+        else if (mainTasksList.Count >= (mtasksArray.Length - 1))
+        {
+            for (int i = (mtasksArray.Length - 1); i < mainTasksList.Count; i++)
+            {
+                newMainTasksList.Add(mainTasksList[i]);
+            }
+        }
+        else if (mainTasksList.Count < (mtasksArray.Length - 1))
+        {
+            List<string> joinList = new List<string>();
+            foreach (var s in mtasksArray)
+            {
+                string[] mainTaskParts = s.Split(';');
+                joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
+            }
+            for (int i = 0; i < mainTasksList.Count; i++)
+            {
+                for (int j = 0; j < joinList.Count; j++)
+                {
+                    if (mainTasksList[i] == joinList[i])
+                    {
+                        newMainTasksList.Add(mainTasksList[i]);
+                    }
+                }
+            }
+        }
+
+        if (stasksArray.Length == 1)
+        {
+            for (int i = 0; i < subTasksList.Count; i++)
+            {
+                newSubTasksList.Add(subTasksList[i]);
+            }
+        }
+        else if (subTasksList.Count >= (stasksArray.Length - 1))
+        {
+            for (int i = (stasksArray.Length - 1); i < subTasksList.Count; i++)
+            {
+                newSubTasksList.Add(subTasksList[i]);
+            }
+        }
+        else if (subTasksList.Count < (stasksArray.Length - 1))
+        {
+            List<string> joinList = new List<string>();
+            foreach (var s in stasksArray)
+            {
+                string[] subTaskParts = s.Split(';');
+                joinList.Add(subTaskParts[0] + ";" + subTaskParts[1] + ";");
+            }
+            for (int i = 0; i < subTasksList.Count; i++)
+            {
+                for (int j = 0; j < joinList.Count; j++)
+                {
+                    if (subTasksList[i] == joinList[i])
+                    {
+                        newSubTasksList.Add(subTasksList[i]);
+                    }
+                }
+            }
+        }
+
+        if (infoArray.Length == 1)
+        {
+            for (int i = 0; i < infoList.Count; i++)
+            {
+                newInfoList.Add(infoList[i]);
+            }
+        }
+        else if (infoList.Count >= (infoArray.Length - 1))
+        {
+            for (int i = (infoArray.Length - 1); i < infoList.Count; i++)
+            {
+                newInfoList.Add(infoList[i]);
+            }
+        }
+        else if (infoList.Count < (infoArray.Length - 1))
+        {
+            List<string> joinList = new List<string>();
+            foreach (var s in infoArray)
+            {
+                string[] infoParts = s.Split(';');
+                joinList.Add(infoParts[0] + ";" + infoParts[1] + ";");
+            }
+            for (int i = 0; i < infoList.Count; i++)
+            {
+                for (int j = 0; j < joinList.Count; j++)
+                {
+                    if (infoList[i] == joinList[i])
+                    {
+                        newInfoList.Add(infoList[i]);
+                    }
+                }
+            }
+        }
+
+        if (logArray.Length == 1)
+        {
+            for (int i = 0; i < logList.Count; i++)
+            {
+                newLogList.Add(logList[i]);
+            }
+            return;
+        }
+        if (logList.Count >= (logArray.Length - 1))
+        {
+            for (int i = (logArray.Length - 1); i < logList.Count; i++)
+            {
+                newLogList.Add(logList[i]);
+            }
+        }
+        else if (logList.Count < (logArray.Length - 1))
+        {
+            List<string> joinList = new List<string>();
+            foreach (var s in logArray)
+            {
+                string[] logParts = s.Split(';');
+                joinList.Add(logParts[0] + ";" + logParts[1] + ";");
+            }
+            for (int i = 0; i < logList.Count; i++)
+            {
+                for (int j = 0; j < joinList.Count; j++)
+                {
+                    if (logList[i] == joinList[i])
+                    {
+                        newLogList.Add(logList[i]);
+                    }
+                }
+            }
+        }
+    }
+    private void CreateGMDictionary(TextAsset t)
+    {
+        GMList = new List<string>();
+
+        ReadGM();
+
+        newGMList = new List<string>();
+        string[] mtasksArray = t.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        if (mtasksArray.Length == 1)
+        {
+            for (int i = 0; i < GMList.Count; i++)
+            {
+                newGMList.Add(GMList[i]);
+            }
+            return;
+        }
+        if (GMList.Count >= (mtasksArray.Length - 1))
+        {
+            for (int i = (mtasksArray.Length - 1); i < GMList.Count; i++)
+            {
+                newGMList.Add(GMList[i]);
+            }
+        }
+        else if (GMList.Count < (mtasksArray.Length - 1))
+        {
+            List<string> joinList = new List<string>();
+            foreach (var s in mtasksArray)
+            {
+                string[] mainTaskParts = s.Split(';');
+                joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
+            }
+            for (int i = 0; i < GMList.Count; i++)
+            {
+                for (int j = 0; j < joinList.Count; j++)
+                {
+                    if (GMList[i] == joinList[i])
+                    {
+                        newGMList.Add(GMList[i]);
+                    }
+                }
+            }
+        }
+    }
+
+    void ReadStats(Transform statPage)
+    {
+        foreach (Transform c in statPage)
+        {
+            if (c.GetComponent<TextMeshProUGUI>() && c.GetComponent<UUID>())
+            {
+                statList.Add(c.GetComponent<UUID>().ID + ";" + c.GetComponent<TextMeshProUGUI>().text + ";");
+            }
+
+            ReadStats(c);
+        }
+    }
+    void ReadTextMenu(Transform mainMenu)
+    {
+        foreach (Transform c in mainMenu)
+        {
+            if (c.GetComponent<TextMeshProUGUI>() && c.GetComponent<UUID>())
+            {
+                mainMenuList.Add(c.GetComponent<UUID>().ID + ";" + c.GetComponent<TextMeshProUGUI>().text + ";");
+            }
+
+            ReadTextMenu(c);
+        }
+    }
+    void ReadTaskBar(Transform taskBar)
+    {
+        foreach (Transform c in taskBar)
+        {
+            if (c.GetComponent<TextMeshProUGUI>() && c.GetComponent<UUID>())
+            {
+                taskBarList.Add(c.GetComponent<UUID>().ID + ";" + c.GetComponent<TextMeshProUGUI>().text + ";");
+            }
+
+            ReadTaskBar(c);
+        }
+    }
+    void ReadTEV3(Transform tasks)
+    {
+        foreach (Transform c in tasks)
+        {
+            if (c.GetComponent<TEV3>() != null && c.GetComponent<UUID>() != null)
+            {
+                mainTasksList.Add(c.GetComponent<UUID>().ID + ";" + c.GetComponent<TEV3>().currentTask + ";");
+                subTasksList.Add(c.GetComponent<UUID>().ID + ";" + c.GetComponent<TEV3>().t[0].stageName + ";");
+                infoList.Add(c.GetComponent<UUID>().ID + ";" + c.GetComponent<TEV3>().t[0].Info + ";");
+                logList.Add(c.GetComponent<UUID>().ID + ";" + c.GetComponent<TEV3>().t[0].log + ";");
+            }
+            ReadTEV3(c);
+        }
+    }
+    void ReadGM()
+    {
+        for (int i = 0; i < gm.courses.Length; i++)
+        {
+            GMList.Add(i.ToString() + ";" + gm.courses[i].courseName + ";");
+        }
+    }
+}

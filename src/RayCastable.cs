@@ -1,0 +1,14 @@
+using UnityEngine.Events;
+using UnityEngine;
+
+public class RayCastable : MonoBehaviour {
+    public UnityEvent completedEvent;
+
+    public virtual void HandleCast() { }
+    public virtual void HandleRayEnter() { }
+    public virtual void HandleRayExit() { }
+
+    void OnDisable() {
+        HandleRayExit();
+    }
+}

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using UnityNpgsql;
+using Npgsql;
 using System.IO;
 
 public class AuthScript : MonoBehaviour
@@ -167,6 +167,7 @@ public class AuthScript : MonoBehaviour
                         return;
                     }
                 }
+                nr.Close();
             }
             using (NpgsqlCommand cmd = new NpgsqlCommand())
             {
@@ -184,6 +185,7 @@ public class AuthScript : MonoBehaviour
                     clientUser = JsonUtility.FromJson<User>(nr[0].ToString());
                     Debug.Log(clientUser.userName);
                 }
+                nr.Close();
             }
         }
         if (clientUser == null)
@@ -234,7 +236,7 @@ public class AuthScript : MonoBehaviour
                     ShowAdminButton();
                 }
             }
-            else if (signUpName.text.Length <= 0)
+            else if (signInName.text.Length <= 0)
             {
                 statusText.text = "Account not found";
                 StartCoroutine(HideStatus());
@@ -303,6 +305,7 @@ public class AuthScript : MonoBehaviour
                         return;
                     }
                 }
+                nr.Close();
             }
             using (NpgsqlCommand cmd = new NpgsqlCommand())
             {
@@ -323,6 +326,7 @@ public class AuthScript : MonoBehaviour
                         switcher = true;
                     }
                 }
+                nr.Close();
             }
             if (switcher)
             {

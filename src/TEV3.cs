@@ -45,7 +45,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         }
     }
 
-    private string password = "CHANGE_ME";
+    private string password = "YOUR_ENCRYPTION_KEY";
 
 
 
@@ -296,6 +296,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         logger = FindObjectOfType<LoggerScript>();
         equipmentHandler = GetComponent<EquipmentHandler>();
         mainCollider = GetComponent<Collider>();
+        currentAudioSource = GetComponent<AudioSource>();
         yellowBackColor = new Color(1, 1, 0, 0.5f);
         whiteBackColor = new Color(1, 1, 1, 0);
         greenBackColor = new Color(0.08f, 1, 0, 0.5f);
@@ -394,13 +395,13 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             if (p != null)
             {
 
-                while (t[1].timelineDur - p.time > Mathf.Epsilon)
+                while (t[0].timelineDur - p.time > Mathf.Epsilon)
                 {
-                    if (t[1].timelineDur - p.time <= Mathf.Epsilon)
+                    if (t[0].timelineDur - p.time <= Mathf.Epsilon)
                     {
                         StopCoroutine(sliderC);
                     }
-                    progressSlider.value = (float)(p.time / t[1].timelineDur);
+                    progressSlider.value = (float)(p.time / t[0].timelineDur);
                     yield return null;
                 }
             }
@@ -421,15 +422,15 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                 TimelineAsset castTimeline = p.playableAsset as TimelineAsset;
                 if (castTimeline)
                 {
-                    t[1].timelineDur = castTimeline.duration;
+                    t[0].timelineDur = castTimeline.duration;
                 }
 
             }
         }
 
-        if (currentAudioSource && t[1].currentAudioClip)
+        if (currentAudioSource && t[0].currentAudioClip)
         {
-            currentAudioSource.clip = t[1].currentAudioClip;
+            currentAudioSource.clip = t[0].currentAudioClip;
             currentAudioSource.Play();
         }
         sliderC = StartCoroutine(sliderCor());
@@ -437,22 +438,22 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     public void PlayAudio()
     {
-        if (currentAudioSource && t[1].currentAudioClip != null)
+        if (currentAudioSource && t[0].currentAudioClip != null)
         {
-            if (currentAudioSource.clip != t[1].currentAudioClip)
+            if (currentAudioSource.clip != t[0].currentAudioClip)
             {
-                currentAudioSource.clip = t[1].currentAudioClip;
+                currentAudioSource.clip = t[0].currentAudioClip;
             }
             currentAudioSource.Play();
         }
     }
     public void StopAudio()
     {
-        if (currentAudioSource && t[1].currentAudioClip != null)
+        if (currentAudioSource && t[0].currentAudioClip != null)
         {
-            if (currentAudioSource.clip != t[1].currentAudioClip)
+            if (currentAudioSource.clip != t[0].currentAudioClip)
             {
-                currentAudioSource.clip = t[1].currentAudioClip;
+                currentAudioSource.clip = t[0].currentAudioClip;
             }
             currentAudioSource.Pause();
         }
@@ -471,9 +472,9 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             }
         }
 
-        if (currentAudioSource && t[1].currentAudioClip != null)
+        if (currentAudioSource && t[0].currentAudioClip != null)
         {
-            currentAudioSource.clip = t[1].currentAudioClip;
+            currentAudioSource.clip = t[0].currentAudioClip;
             currentAudioSource.Pause();
         }
         ts.SetYellow(false);
@@ -482,26 +483,26 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     void Initialize()
     {
-        if (t[1].type == ActionType.ReachPoint && ts.progress == stage)
+        if (t[0].type == ActionType.ReachPoint && ts.progress == stage)
         {
 
-            if (t[1].toChangeState != null)
+            if (t[0].toChangeState != null)
             {
                 EnableObject3();
             }
-            if (t[1].ChangedObject != null)
+            if (t[0].ChangedObject != null)
             {
                 DisableObject3();
             }
 
-            if (t[1].TimeLineClip != null)
+            if (t[0].TimeLineClip != null)
             {
                 greenBack.color = yellowBackColor;
                 Play();
 
             }
-            bool perf = t[1].steps.Length != 0 ? true : false;
-            if (t[1].TimeLineClip == null && t[1].steps.Length < 1)
+            bool perf = t[0].steps.Length != 0 ? true : false;
+            if (t[0].TimeLineClip == null && t[0].steps.Length < 1)
             {
                 SetSubStage();
             }
@@ -536,11 +537,11 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             {
                 if (p != null)
                 {
-                    if (p.playableAsset != t[1].TimeLineClip || !clipSet)
+                    if (p.playableAsset != t[0].TimeLineClip || !clipSet)
                     {
                         if (arrow != null)
                         {
-                            if (!t[1].noArrow && !proceeded)
+                            if (!t[0].noArrow && !proceeded)
                             {
                                 arrow.SetActive(true);
                             }
@@ -550,7 +551,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                         {
                             mainReceiver = FindObjectOfType<SignalReceiver>();
                         }
-                        p.playableAsset = t[1].TimeLineClip;
+                        p.playableAsset = t[0].TimeLineClip;
                         mainReceiver.ChangeReactionAtIndex(0, defaultEvent);
                         clipSet = true;
                     }
@@ -584,7 +585,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                 {
                     greenBorder.enabled = true;
                 }
-                if (t[1].Info != null && t[1].Info != "")
+                if (t[0].Info != null && t[0].Info != "")
                 {
                     string inp = "";
                     string res = "";
@@ -597,7 +598,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                         inp = "R_Trigger - ";
                     }
 
-                    string[] splt = t[1].Info.Split('_');
+                    string[] splt = t[0].Info.Split('_');
                     res = inp + splt[0];
                     for (int i = 1; i < splt.Length; i++)
                     {
@@ -626,10 +627,10 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                 interacting = true;
 
                 greenBack.color = greenBackColor;
-                if (t[1].type == ActionType.ReachPoint)
+                if (t[0].type == ActionType.ReachPoint)
                 {
 
-                    if (t[1].TimeLineClip != null)
+                    if (t[0].TimeLineClip != null)
                     {
                         progressSlider.gameObject.SetActive(true);
                         greenBack.color = yellowBackColor;
@@ -637,18 +638,18 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
 
                     }
-                    if (t[1].TimeLineClip == null)
+                    if (t[0].TimeLineClip == null)
                     {
                         SetSubStage();
                     }
 
-                    if (t[1].switchBefore)
+                    if (t[0].switchBefore)
                     {
-                        if (t[1].toChangeState != null)
+                        if (t[0].toChangeState != null)
                         {
                             EnableObject3();
                         }
-                        if (t[1].ChangedObject != null)
+                        if (t[0].ChangedObject != null)
                         {
                             DisableObject3();
                         }
@@ -676,7 +677,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         if (HDRPOutlined || outLined)
             return;
 
-        foreach (GameObject g in t[1].OutlineTargets)
+        foreach (GameObject g in t[0].OutlineTargets)
         {
             if (g != null)
             {
@@ -768,7 +769,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         }
         else
         {
-            if (!t[1].noArrow)
+            if (!t[0].noArrow)
                 EnableArrow();
         }
     }
@@ -801,7 +802,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             {
                 taskBar = GameObject.FindGameObjectWithTag("TaskBar");
             }
-            if (!t[1].globalOutline)
+            if (!t[0].globalOutline)
             {
                 HideHDRPOutline();
             }
@@ -832,7 +833,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         {
             buttonIcon.SetActive(true);
         }
-        if (t[1].type == ActionType.Held)
+        if (t[0].type == ActionType.Held)
         {
             if (Input.GetKey(KeyCode.E))
             {
@@ -854,7 +855,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         }
         if (Input.GetKeyDown(KeyCode.E) && flag == false)
         {
-            switch (t[1].type)
+            switch (t[0].type)
             {
                 case ActionType.Act:
                     PureAction();
@@ -976,7 +977,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         }
         else
         {
-            if (t[1].switchBefore)
+            if (t[0].switchBefore)
             {
 
                 if (transform.GetChild(1).childCount > 0)
@@ -984,18 +985,18 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                     BroadcastMessage("OnPickUp");
 
                 }
-                if (t[1].toChangeState != null)
+                if (t[0].toChangeState != null)
                 {
                     EnableObject3();
                 }
-                if (t[1].ChangedObject != null)
+                if (t[0].ChangedObject != null)
                 {
 
 
                     DisableObject3();
                 }
             }
-            if (t[1].saveOutline == false)
+            if (t[0].saveOutline == false)
             {
 
                 HideHDRPOutline();
@@ -1007,7 +1008,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             proceeded = true;
             GetComponent<Collider>().enabled = false;
             colliderEnabled = false;
-            if (t[1].TimeLineClip == null)
+            if (t[0].TimeLineClip == null)
             {
                 SetSubStage();
             }
@@ -1029,7 +1030,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         else
         {
             proceeded = true;
-            if (t[1].switchBefore)
+            if (t[0].switchBefore)
             {
 
                 if (transform.GetChild(1).childCount > 0)
@@ -1037,18 +1038,18 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                     BroadcastMessage("OnPickUp");
 
                 }
-                if (t[1].toChangeState != null)
+                if (t[0].toChangeState != null)
                 {
                     EnableObject3();
                 }
-                if (t[1].ChangedObject != null)
+                if (t[0].ChangedObject != null)
                 {
 
 
                     DisableObject3();
                 }
             }
-            if (t[1].saveOutline == false)
+            if (t[0].saveOutline == false)
             {
 
                 HideHDRPOutline();
@@ -1059,7 +1060,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             taskBar.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = null;
 
 
-            if (t[1].TimeLineClip == null)
+            if (t[0].TimeLineClip == null)
             {
                 SetSubStage();
             }
@@ -1088,10 +1089,10 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     void PureMovingObject()
     {
-        if (Vector3.Distance(t[1].steps[localCounter].movingObject.transform.position, t[1].steps[localCounter].endPosition.position) > 0.1f)
+        if (Vector3.Distance(t[0].steps[localCounter].movingObject.transform.position, t[0].steps[localCounter].endPosition.position) > 0.1f)
         {
 
-            t[1].steps[localCounter].movingObject.transform.position = Vector3.MoveTowards(t[1].steps[localCounter].movingObject.transform.position, t[1].steps[localCounter].endPosition.position, t[1].steps[localCounter].speed);
+            t[0].steps[localCounter].movingObject.transform.position = Vector3.MoveTowards(t[0].steps[localCounter].movingObject.transform.position, t[0].steps[localCounter].endPosition.position, t[0].steps[localCounter].speed);
         }
         else
         {
@@ -1102,9 +1103,9 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
     }
     void PureMovingObjectBack()
     {
-        if (Vector3.Distance(t[1].steps[localCounter].movingObject.transform.position, t[1].steps[localCounter].startPosition.position) > 0.1f)
+        if (Vector3.Distance(t[0].steps[localCounter].movingObject.transform.position, t[0].steps[localCounter].startPosition.position) > 0.1f)
         {
-            t[1].steps[localCounter].movingObject.transform.position = Vector3.MoveTowards(t[1].steps[localCounter].movingObject.transform.position, t[1].steps[localCounter].startPosition.position, t[1].steps[localCounter].speed);
+            t[0].steps[localCounter].movingObject.transform.position = Vector3.MoveTowards(t[0].steps[localCounter].movingObject.transform.position, t[0].steps[localCounter].startPosition.position, t[0].steps[localCounter].speed);
         }
         else
         {
@@ -1117,10 +1118,10 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     void PureRotatingObject()
     {
-        if (Quaternion.Angle(t[1].steps[localCounter].movingObject.transform.rotation, t[1].steps[localCounter].endPosition.rotation) > 1)
+        if (Quaternion.Angle(t[0].steps[localCounter].movingObject.transform.rotation, t[0].steps[localCounter].endPosition.rotation) > 1)
         {
 
-            t[1].steps[localCounter].movingObject.transform.rotation = Quaternion.RotateTowards(t[1].steps[localCounter].movingObject.transform.rotation, t[1].steps[localCounter].endPosition.rotation, t[1].steps[localCounter].speed);
+            t[0].steps[localCounter].movingObject.transform.rotation = Quaternion.RotateTowards(t[0].steps[localCounter].movingObject.transform.rotation, t[0].steps[localCounter].endPosition.rotation, t[0].steps[localCounter].speed);
         }
         else
         {
@@ -1132,10 +1133,10 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     void PureRotatingObjectBack()
     {
-        if (Quaternion.Angle(t[1].steps[localCounter].movingObject.transform.rotation, t[1].steps[localCounter].startPosition.rotation) > 1)
+        if (Quaternion.Angle(t[0].steps[localCounter].movingObject.transform.rotation, t[0].steps[localCounter].startPosition.rotation) > 1)
         {
 
-            t[1].steps[localCounter].movingObject.transform.rotation = Quaternion.RotateTowards(t[1].steps[localCounter].movingObject.transform.rotation, t[1].steps[localCounter].startPosition.rotation, t[1].steps[localCounter].speed);
+            t[0].steps[localCounter].movingObject.transform.rotation = Quaternion.RotateTowards(t[0].steps[localCounter].movingObject.transform.rotation, t[0].steps[localCounter].startPosition.rotation, t[0].steps[localCounter].speed);
         }
         else
         {
@@ -1150,18 +1151,18 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
     {
         bool rotFlag = false;
         bool moveFlag = false;
-        if (Quaternion.Angle(t[1].steps[localCounter].movingObject.transform.rotation, t[1].steps[localCounter].endPosition.rotation) > 1)
+        if (Quaternion.Angle(t[0].steps[localCounter].movingObject.transform.rotation, t[0].steps[localCounter].endPosition.rotation) > 1)
         {
 
-            t[1].steps[localCounter].movingObject.transform.rotation = Quaternion.RotateTowards(t[1].steps[localCounter].movingObject.transform.rotation, t[1].steps[localCounter].endPosition.rotation, t[1].steps[localCounter].speed);
+            t[0].steps[localCounter].movingObject.transform.rotation = Quaternion.RotateTowards(t[0].steps[localCounter].movingObject.transform.rotation, t[0].steps[localCounter].endPosition.rotation, t[0].steps[localCounter].speed);
         }
         else
         {
             rotFlag = true;
         }
-        if (Vector3.Distance(t[1].steps[localCounter].movingObject.transform.position, t[1].steps[localCounter].endPosition.position) > 0.1f)
+        if (Vector3.Distance(t[0].steps[localCounter].movingObject.transform.position, t[0].steps[localCounter].endPosition.position) > 0.1f)
         {
-            t[1].steps[localCounter].movingObject.transform.position = Vector3.MoveTowards(t[1].steps[localCounter].movingObject.transform.position, t[1].steps[localCounter].endPosition.position, t[1].steps[localCounter].speed);
+            t[0].steps[localCounter].movingObject.transform.position = Vector3.MoveTowards(t[0].steps[localCounter].movingObject.transform.position, t[0].steps[localCounter].endPosition.position, t[0].steps[localCounter].speed);
         }
         else
         {
@@ -1177,18 +1178,18 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
     {
         bool rotFlag = false;
         bool moveFlag = false;
-        if (Quaternion.Angle(t[1].steps[localCounter].movingObject.transform.rotation, t[1].steps[localCounter].startPosition.rotation) > 1)
+        if (Quaternion.Angle(t[0].steps[localCounter].movingObject.transform.rotation, t[0].steps[localCounter].startPosition.rotation) > 1)
         {
 
-            t[1].steps[localCounter].movingObject.transform.rotation = Quaternion.RotateTowards(t[1].steps[localCounter].movingObject.transform.rotation, t[1].steps[localCounter].startPosition.rotation, t[1].steps[localCounter].speed);
+            t[0].steps[localCounter].movingObject.transform.rotation = Quaternion.RotateTowards(t[0].steps[localCounter].movingObject.transform.rotation, t[0].steps[localCounter].startPosition.rotation, t[0].steps[localCounter].speed);
         }
         else
         {
             rotFlag = true;
         }
-        if (Vector3.Distance(t[1].steps[localCounter].movingObject.transform.position, t[1].steps[localCounter].startPosition.position) > 0.1f)
+        if (Vector3.Distance(t[0].steps[localCounter].movingObject.transform.position, t[0].steps[localCounter].startPosition.position) > 0.1f)
         {
-            t[1].steps[localCounter].movingObject.transform.position = Vector3.MoveTowards(t[1].steps[localCounter].movingObject.transform.position, t[1].steps[localCounter].startPosition.position, t[1].steps[localCounter].speed);
+            t[0].steps[localCounter].movingObject.transform.position = Vector3.MoveTowards(t[0].steps[localCounter].movingObject.transform.position, t[0].steps[localCounter].startPosition.position, t[0].steps[localCounter].speed);
         }
         else
         {
@@ -1214,7 +1215,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     IEnumerator StagedMoving2()
     {
-        if (localCounter >= t[1].steps.Length)
+        if (localCounter >= t[0].steps.Length)
         {
             localCounter = 0;
             Passed = false;
@@ -1229,9 +1230,9 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             Passed = true;
         }
 
-        if (Passed && localCounter < t[1].steps.Length)
+        if (Passed && localCounter < t[0].steps.Length)
         {
-            switch (t[1].steps[localCounter].movementType)
+            switch (t[0].steps[localCounter].movementType)
             {
                 case Transforms.Move:
                     PureMovingObject();
@@ -1252,7 +1253,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     IEnumerator StagedMovingBack2()
     {
-        if (localCounter >= t[1].steps.Length)
+        if (localCounter >= t[0].steps.Length)
         {
             localCounter = 0;
             Passed = false;
@@ -1267,9 +1268,9 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             Passed = true;
         }
 
-        if (Passed && localCounter < t[1].steps.Length)
+        if (Passed && localCounter < t[0].steps.Length)
         {
-            switch (t[1].steps[localCounter].movementType)
+            switch (t[0].steps[localCounter].movementType)
             {
                 case Transforms.Move:
                     PureMovingObjectBack();
@@ -1307,7 +1308,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
         if (ts.progress == stage)
         {
-            if (t[1].type == ActionType.CheckEquipment)
+            if (t[0].type == ActionType.CheckEquipment)
             {
                 if (equipmentHandler.CheckForEquipment())
                 {
@@ -1318,7 +1319,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             hardCore = ts.currentCourseHardcore;
             if (!proceeded)
             {
-                if (t[1].globalOutline && !outLined && !hardCore)
+                if (t[0].globalOutline && !outLined && !hardCore)
                 {
                     CreateHDRPOutline();
                     ShowHDRPOutline();
@@ -1350,11 +1351,11 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             {
                 if (p != null)
                 {
-                    if (p.playableAsset != t[1].TimeLineClip || !clipSet)
+                    if (p.playableAsset != t[0].TimeLineClip || !clipSet)
                     {
                         if (arrow != null)
                         {
-                            if (!t[1].noArrow && !proceeded)
+                            if (!t[0].noArrow && !proceeded)
                             {
                                 arrow.SetActive(true);
                             }
@@ -1364,7 +1365,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                         {
                             mainReceiver = FindObjectOfType<SignalReceiver>();
                         }
-                        p.playableAsset = t[1].TimeLineClip;
+                        p.playableAsset = t[0].TimeLineClip;
                         mainReceiver.ChangeReactionAtIndex(0, defaultEvent);
                         clipSet = true;
                     }
@@ -1373,9 +1374,9 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
             if (t.Length > 0)
             {
-                if (t[1].stageName != null && t[1].stageName != "")
+                if (t[0].stageName != null && t[0].stageName != "")
                 {
-                    ts.subTaskText.text = "-" + t[1].stageName;
+                    ts.subTaskText.text = "-" + t[0].stageName;
 
                 }
                 else
@@ -1422,7 +1423,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     public void DisableObject3()
     {
-        GameObject t5 = t[1].ChangedObject;
+        GameObject t5 = t[0].ChangedObject;
         if (t5)
         {
             t5.SetActive(false);
@@ -1433,7 +1434,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     public void EnableObject3()
     {
-        GameObject t5 =  t[1].toChangeState;
+        GameObject t5 =  t[0].toChangeState;
         if (t5)
         {
             t5.SetActive(true);
@@ -1444,23 +1445,24 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
     private bool CheckItem()
     {
         bool res = false;
-        if (t[1].requiredItems != null && t[1].requiredItems != "")
+        if (t[0].requiredItems != null && t[0].requiredItems != "")
         {
             for (int i = 0; i < inv.transform.childCount; i++)
             {
-                if (PlayerPrefs.GetInt(session.userName + "_" + t[1].requiredItems) > 0)
+                if (PlayerPrefs.GetInt(session.userName + "_" + t[0].requiredItems) > 0)
                 {
-                    if (inv.transform.GetChild(i).name == t[1].requiredItems)
+                    if (inv.transform.GetChild(i).name == t[0].requiredItems)
                     {
-                        if (t[1].consumesItem)
+                        if (t[0].consumesItem)
                         {
-                            PlayerPrefs.SetInt(session.userName + "_" + t[1].requiredItems, PlayerPrefs.GetInt(session.userName + "_" + t[1].requiredItems) - 1);
-                            if (PlayerPrefs.GetInt(session.userName + "_" + t[1].requiredItems) < 0)
+                            PlayerPrefs.SetInt(session.userName + "_" + t[0].requiredItems, PlayerPrefs.GetInt(session.userName + "_" + t[0].requiredItems) - 1);
+                            if (PlayerPrefs.GetInt(session.userName + "_" + t[0].requiredItems) < 0)
                             {
-                                PlayerPrefs.SetInt(session.userName + "_" + t[1].requiredItems, 0);
+                                PlayerPrefs.SetInt(session.userName + "_" + t[0].requiredItems, 0);
                             }
                         }
                         res = true;
+                        break;
                     }
                     else
                     {
@@ -1485,17 +1487,17 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             blackImage.SetActive(true);
         }
         {
-            if (!t[1].switchBefore)
+            if (!t[0].switchBefore)
             {
                 if (transform.GetChild(1).childCount > 0)
                 {
                     BroadcastMessage("OnPickUp");
                 }
-                if (t[1].toChangeState != null)
+                if (t[0].toChangeState != null)
                 {
                     EnableObject3();
                 }
-                if (t[1].ChangedObject != null)
+                if (t[0].ChangedObject != null)
                 {
                     DisableObject3();
                 }
@@ -1518,7 +1520,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         greenBack = uts.transform.GetChild(0).GetChild(4).GetChild(1).GetComponent<Image>();
         greenBack.color = whiteBackColor;
         taskBar.transform.GetChild(1).GetComponent<TextMeshProUGUI>().text = null;
-        if (t[1].log != null && t[1].log != "")
+        if (t[0].log != null && t[0].log != "")
         {
             if(taskBar.transform.GetChild(2).GetComponent<TextMeshProUGUI>().text != null)
             {
@@ -1535,20 +1537,20 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                         + splits[4];
                 }
             }
-            if (t[1].log != "" &&t[1].log != null)
+            if (t[0].log != "" &&t[0].log != null)
             {
-                taskBar.transform.GetChild(2).GetComponent<TextMeshProUGUI>().text += Environment.NewLine + t[1].log;
+                taskBar.transform.GetChild(2).GetComponent<TextMeshProUGUI>().text += Environment.NewLine + t[0].log;
             }
             else
             {
-                taskBar.transform.GetChild(2).GetComponent<TextMeshProUGUI>().text = t[1].log;
+                taskBar.transform.GetChild(2).GetComponent<TextMeshProUGUI>().text = t[0].log;
             }
 
         }
 
-        if (logger != null && t[1].log != string.Empty)
+        if (logger != null && t[0].log != string.Empty)
         {
-            logger.LogStep(stage, t[1].log, true);
+            logger.LogStep(stage, t[0].log, true);
         }
 
             ts.SetStage(stage + 1);

@@ -6,7 +6,7 @@
  * removes the course rows created there. Throughout, the code relies on the child order of the row
  * prefab, addressed by index.
  */
-using UnityNpgsql;
+using Npgsql;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,8 +16,8 @@ using UnityEngine.Playables;
 
 public class UListScript : MonoBehaviour
 {
-    private string connString = "Server=localhost;Port=5433;Username=postgres;Password=<db-password>;Database=sampleDB";      //address of database UNIQUE FOR each device
-    private string password = "<crypt-key>";                                                                                   // prsonal db password
+    private string connString = "Server=localhost;Port=5433;Username=postgres;Password=YOUR_DB_PASSWORD;Database=sampleDB";      //address of database UNIQUE FOR each device
+    private string password = "YOUR_ENCRYPTION_KEY";                                                                                 // prsonal db password
     [SerializeField] private GameObject prefab;
     [SerializeField] private GameObject uiList;
     [SerializeField] private Text lastActivityText;

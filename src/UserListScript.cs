@@ -2,7 +2,7 @@
  * Holds a row prefab and user collections but does nothing at start or on any frame, so it builds
  * no list.
  */
-using UnityNpgsql;
+using Npgsql;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -84,7 +84,7 @@ public class VideoManager : MonoBehaviour
     }
     public void SetQuality(int qualityIndex)
     {
-
+        QualitySettings.SetQualityLevel(qualityIndex);
     }
     public void SetFullScreen(bool setFull)
     {

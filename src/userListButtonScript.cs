@@ -6,7 +6,7 @@
  * database, drops the user's table from the course database and destroys the list row. Right-click
  * handlers spawn a delete button at the mouse, and ShowInfo toggles an animated info panel.
  */
-using UnityNpgsql;
+using Npgsql;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,8 +23,8 @@ public class userListButtonScript : MonoBehaviour
     /// Accounts are stored as JSON rows in the first database; course results are stored in the
     /// second, in one table per user name.
     /// </summary>
-    private string connString = "Server=localhost;Port=5433;Username=postgres;Password=<db-password>;Database=sampleDB";    //ADDRESS of once database AKA where it lives
-    private string connString2="Server=localhost;Port=5433;Username=postgres;Password=<db-password>;Database=CourseDB";     //second address
+    private string connString = "Server=localhost;Port=5433;Username=postgres;Password=YOUR_DB_PASSWORD;Database=sampleDB";    //ADDRESS of once database AKA where it lives
+    private string connString2="Server=localhost;Port=5433;Username=postgres;Password=YOUR_DB_PASSWORD;Database=CourseDB";     //second address
     private bool shown=false;                                                           //prevents doubling of code
     [SerializeField] private GameObject unactive;                                       //info panel in front of the panel
     [SerializeField] private Text userName;                                             //user name variable
@@ -57,7 +57,7 @@ public class userListButtonScript : MonoBehaviour
     /// underscores, and rejects null; e.g. "user_1" passes, while "1user" and "a b" fail. The
     /// user's table name is put into SQL text only when this check holds.
     /// </summary>
-    private static bool IsSafeTableName(string name)                                    //user names are used as table names, only plain identifiers are allowed
+    internal static bool IsSafeTableName(string name)                                    //user names are used as table names, only plain identifiers are allowed
     {
         return name != null && Regex.IsMatch(name, "^[A-Za-z_][A-Za-z0-9_]*$");
     }
@@ -151,6 +151,7 @@ public class userListButtonScript : MonoBehaviour
                     {
                         hasTable = dr2[0].ToString();
                     }
+                    dr2.Close();
                     if (hasTable == "True" && IsSafeTableName(attachedUser.userName))                     //if table exists assume they have a table in the database
                     {
                         using (var cmdChecker = new NpgsqlCommand())    //second command
@@ -177,6 +178,7 @@ public class userListButtonScript : MonoBehaviour
                                 globalDate = tempDateOfCompletion;
                                 globalScore = score;
                             }
+                            dr.Close();
                         }
                     }
                 }

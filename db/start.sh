@@ -20,6 +20,7 @@ for db in sampleDB CourseDB; do
   psql_as_postgres -tAc "SELECT 1 FROM pg_database WHERE datname = '$db'" | grep -q 1 || psql_as_postgres -c "CREATE DATABASE \"$db\";"
 done
 psql_as_postgres -d sampleDB -v pw="$ADMIN_PASSWORD" <<'SQL'
+SET client_min_messages = warning;
 CREATE TABLE IF NOT EXISTS account1 (id serial PRIMARY KEY, username JSON NOT NULL);
 INSERT INTO account1 (username)
 SELECT json_build_object('userName', 'admin', 'password', :'pw', 'lastOnline', '', 'numberOfCompleted', 0, 'items', json_build_array(), 'itemArray', '')

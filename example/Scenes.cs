@@ -381,7 +381,7 @@ public static class Scenes
 
     // ---- the course scene: task system, player, lessons of steps, equipment, items, a danger zone
 
-    static TEV3 Step(Transform lesson, string id, TEV3.ActionType type, Vector3 at, string task, string sub = "", string info = "", string log = "")
+    public static TEV3 Step(Transform lesson, string id, TEV3.ActionType type, Vector3 at, string task, string sub = "", string info = "", string log = "")
     {
         var go = Go(id, lesson);
         go.transform.position = at;
@@ -399,7 +399,7 @@ public static class Scenes
         return step;
     }
 
-    static TimelineAsset Clip(double seconds)
+    public static TimelineAsset Clip(double seconds)
     {
         var clip = ScriptableObject.CreateInstance<TimelineAsset>();
         clip.duration = seconds;

@@ -16,6 +16,10 @@ public class FOVSetter : MonoBehaviour
             c.fieldOfView = PlayerPrefs.GetFloat("FOV", 70f);
         }
     }
+    void Update()
+    {
+        ZoomCam();
+    }
     void ZoomCam()
     {
         foreach (Camera c in cameras)

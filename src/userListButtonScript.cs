@@ -50,6 +50,7 @@ public class userListButtonScript : MonoBehaviour
     {
 
         gm = GameObject.FindGameObjectWithTag("GM").GetComponent<GameManager>();            //ref
+        rightClick.AddListener(RightClick);                                                             //and slots a function into it
     }
 
     /// <summary>
@@ -213,7 +214,6 @@ public class userListButtonScript : MonoBehaviour
     }
     public void OnPointerClick(PointerEventData eventData)                                              //called when the pointer clicks this object
     {
-        rightClick.AddListener(RightClick);                                                             //and slots a function into it
         // Left clicks do nothing here; only the right button invokes rightClick, which spawns the
         // delete button.
         if (eventData.button == PointerEventData.InputButton.Right)                                     // add an event to it and chceks if a right click event caused it

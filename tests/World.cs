@@ -54,9 +54,10 @@ public abstract class World : IDisposable
     protected static long Accounts(string name) =>
         (long)Sql(SampleDB, "SELECT count(*) FROM account1 WHERE username ->> 'userName' = @n", ("n", name));
 
-    /// <summary>Writes the encrypted current-user file as a signed-in user has it.</summary>
+    /// <summary>Writes the encrypted current-user file as signing in writes it: the account's own row.</summary>
     protected void SignedIn(string name) =>
-        File.WriteAllText(Path.Combine(data, "currentUser.zxc"), Crypt.Encrypt(JsonUtility.ToJson(new User(name, "pass1")), "YOUR_ENCRYPTION_KEY"));
+        File.WriteAllText(Path.Combine(data, "currentUser.zxc"), Crypt.Encrypt(
+            (string)Sql(SampleDB, "SELECT username::text FROM account1 WHERE username ->> 'userName' = @n", ("n", name)), "YOUR_ENCRYPTION_KEY"));
 
     protected static void Press(KeyCode key, int frames = 2)
     {

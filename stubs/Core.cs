@@ -291,6 +291,10 @@ namespace UnityEngine
             Resources.assets.Clear();
             Input.Clear();
             Time.timeScale = 1f;
+            Screen.SetResolution(Screen.resolutions[2].width, Screen.resolutions[2].height, true);
+            QualitySettings.SetQualityLevel(2);
+            QualitySettings.vSyncCount = 0;
+            XR.InputDevices.features.Clear();
             SceneManagement.SceneManager.active = new SceneManagement.Scene { buildIndex = -1 };
             SceneManagement.SceneManager.sceneUnloaded = null;
         }

@@ -501,6 +501,11 @@ public static class Scenes
         Set(s3.gameObject.AddComponent<EquipmentHandler>(), "requiredItemsArray", new[] { item });
         s3.gameObject.AddComponent<EquipmentChecker>();
 
+        // lesson 1: walk out within the time limit
+        var lesson1 = Go("Lesson1", lessons, active: false).transform;
+        lesson1.gameObject.AddComponent<OrderSetter>();
+        Step(lesson1, "step.exit", TEV3.ActionType.ReachPoint, new Vector3(0, 0, -8), "Выйдите из щитовой", log: "Вышел");
+
         // the extra check that taking the key may start, back to the next step afterwards
         var extra = Go("ExtraCheck", lessons, active: false).transform;
         extra.gameObject.AddComponent<OrderSetter>();
@@ -513,11 +518,6 @@ public static class Scenes
         Set(starter, "targetSequence", extra.gameObject);
         Set(starter, "returnToTheNextStage", true);
         s1.actionCompleteEvent.AddListener(starter.StartSequence);
-
-        // lesson 1: walk out within the time limit
-        var lesson1 = Go("Lesson1", lessons, active: false).transform;
-        lesson1.gameObject.AddComponent<OrderSetter>();
-        Step(lesson1, "step.exit", TEV3.ActionType.ReachPoint, new Vector3(0, 0, -8), "Выйдите из щитовой", log: "Вышел");
         course.lessons = lessons;
         course.steps = new[] { s0, s1, s2, s3, s4, s5, e0 };
     }

@@ -373,4 +373,29 @@ public class LessonTests : World
         pick.AddComp();
         Assert.NotNull(pick.GetComponent<Rigidbody>());
     }
+
+    class CountedItem : CollectableItem
+    {
+        public int picks;
+        public override void OnPickUp() => picks++;
+    }
+
+    [Fact]
+    public void J18_ACollectableItemIsPickedWithEInsideItsTrigger()
+    {
+        OpenCourseScene();
+        CountedItem item = null;
+        Host.Build(() =>
+        {
+            var go = Scenes.Go("Torch");
+            go.transform.position = new Vector3(-10, 0, 0);
+            go.AddComponent<BoxCollider>().isTrigger = true;
+            item = go.AddComponent<CountedItem>();
+        });
+        Walk(-10, 0);
+        Assert.Equal(0, item.picks);
+        Press(KeyCode.E, 1);
+        Assert.True(item.picks > 0);
+        Assert.Same(Scenes.ui.gm.gameObject, item.gm);
+    }
 }

@@ -108,7 +108,7 @@ namespace UnityEngine
 
         static IEnumerable<FieldInfo> Fields(Type t) =>
             t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
-             .Where(f => !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))));
+             .Where(f => !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))));
 
         /// <summary>Reads JSON into a new T; zero bytes left at the end of the text are ignored.</summary>
         public static T FromJson<T>(string json)

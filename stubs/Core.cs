@@ -177,7 +177,6 @@ namespace UnityEngine
                 }
             }
         }
-        public bool isActiveAndEnabled => isEnabled && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -195,7 +194,6 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; }
         public void Invoke(string methodName, float time) =>
             Engine.invokes.Add((this, methodName, Time.time + time));
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.target == this);
     }
 
     public sealed class Coroutine
@@ -236,7 +234,6 @@ namespace UnityEngine
         /// <summary>Where the log goes; the host may point it elsewhere.</summary>
         public static System.IO.TextWriter output = Console.Error;
         public static void Log(object message) => output?.WriteLine(message);
-        public static void LogWarning(object message) => output?.WriteLine("Warning: " + message);
         public static void LogError(object message) => output?.WriteLine("Error: " + message);
         public static void LogException(Exception e) => output?.WriteLine("Exception: " + e);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }

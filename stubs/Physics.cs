@@ -72,7 +72,6 @@ namespace UnityEngine
     {
         public Collider collider { get; internal set; }
         public float distance { get; internal set; }
-        public Vector3 point { get; internal set; }
     }
 
     public struct LayerMask
@@ -128,7 +127,7 @@ namespace UnityEngine
                 if (Slab(origin, d, min - g, max + g, out float t) && t > 0f && t <= maxDistance && t < best)
                 {
                     best = t;
-                    hit = new RaycastHit { collider = c, distance = t, point = origin + d * t };
+                    hit = new RaycastHit { collider = c, distance = t };
                 }
             }
             return best < float.MaxValue;

@@ -10,7 +10,6 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
-        public abstract int GetListenerCount();
         internal abstract UnityEventBase Copy(Func<object, object> map);
         internal static T Rebind<T>(T call, Func<object, object> map) where T : Delegate =>
             call.Target is Object o && map(o) != (object)o ? (T)Delegate.CreateDelegate(typeof(T), map(o), call.Method) : call;
@@ -23,7 +22,6 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
-        public override int GetListenerCount() => calls.Count;
         internal override UnityEventBase Copy(Func<object, object> map)
         {
             var e = (UnityEvent)Activator.CreateInstance(GetType());
@@ -38,7 +36,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
-        public override int GetListenerCount() => calls.Count;
         internal override UnityEventBase Copy(Func<object, object> map)
         {
             var e = (UnityEvent<T0>)Activator.CreateInstance(GetType());

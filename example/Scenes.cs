@@ -472,7 +472,7 @@ public static class Scenes
         // board with it, put the helmet on, hold the switch, walk back
         var lessons = GameObject.FindGameObjectWithTag("Interactables").transform;
         var lesson = Go("Lesson0", lessons, active: false).transform;
-        lesson.gameObject.AddComponent<OrderSetter>();
+        lesson.gameObject.AddComponent<OrderSetter>().lessonStartedEvent.AddListener(ui.translator.JustTranslate);
         var s0 = Step(lesson, "step.board", TEV3.ActionType.ReachPoint, new Vector3(0, 0, 5), "Подойдите к щиту", log: "Подошёл к щиту");
         var s1 = Step(lesson, "step.key", TEV3.ActionType.Act, new Vector3(0, 0, 10), "Возьмите ключ", "Ключ на стене", "Взять ключ_Ключ нужен для щита", "Взял ключ");
         var key = Go("Key", s1.transform.GetChild(1));
@@ -503,12 +503,12 @@ public static class Scenes
 
         // lesson 1: walk out within the time limit
         var lesson1 = Go("Lesson1", lessons, active: false).transform;
-        lesson1.gameObject.AddComponent<OrderSetter>();
+        lesson1.gameObject.AddComponent<OrderSetter>().lessonStartedEvent.AddListener(ui.translator.JustTranslate);
         Step(lesson1, "step.exit", TEV3.ActionType.ReachPoint, new Vector3(0, 0, -8), "Выйдите из щитовой", log: "Вышел");
 
         // the extra check that taking the key may start, back to the next step afterwards
         var extra = Go("ExtraCheck", lessons, active: false).transform;
-        extra.gameObject.AddComponent<OrderSetter>();
+        extra.gameObject.AddComponent<OrderSetter>().lessonStartedEvent.AddListener(ui.translator.JustTranslate);
         var e0 = Step(extra, "step.inspect", TEV3.ActionType.Act, new Vector3(0, 0, 10), "Осмотрите ключ", "", "Осмотреть ключ", "Осмотрел ключ");
         var end = e0.gameObject.AddComponent<CustomSequenceEnd>();
         Set(end, "mainSequence", lesson.gameObject);

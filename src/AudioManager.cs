@@ -28,6 +28,8 @@ public class AudioManager : MonoBehaviour
 
     public void ResetSettings()
     {
+        musicSlider.value = musicSlider.maxValue;
+        soundSlider.value = soundSlider.maxValue;
         SetMusic(musicSlider.maxValue);
         SetSounds(soundSlider.maxValue);
     }

@@ -4,7 +4,9 @@ using UnityEngine;
 public class RayCastable : MonoBehaviour {
     public UnityEvent completedEvent;
 
-    public virtual void HandleCast() { }
+    public virtual void HandleCast() {
+        completedEvent.Invoke();
+    }
     public virtual void HandleRayEnter() { }
     public virtual void HandleRayExit() { }
 

@@ -115,24 +115,24 @@ public class TaskSystem : MonoBehaviour
     //the result read by the admin screens: a row in the user's own table, and the completed count
     private void SaveResult(bool finished, int score)
     {
-        if (!userListButtonScript.IsSafeTableName(Session.userName))
+        //the course table only for a name that is a plain identifier; the count below for every user
+        if (userListButtonScript.IsSafeTableName(Session.userName))
         {
-            return;
-        }
-        using (NpgsqlConnection conn = new NpgsqlConnection(connString2))
-        {
-            conn.Open();
-            using (NpgsqlCommand cmd = new NpgsqlCommand())
+            using (NpgsqlConnection conn = new NpgsqlConnection(connString2))
             {
-                cmd.Connection = conn;
-                cmd.CommandText = "CREATE TABLE IF NOT EXISTS " + Session.userName + " (index integer, date text, score integer, complete boolean);";
-                cmd.ExecuteNonQuery();
-                cmd.CommandText = "INSERT INTO " + Session.userName + " (index, date, score, complete) VALUES (@index, @date, @score, @complete);";
-                cmd.Parameters.AddWithValue("@index", GameManager.courseNumber);
-                cmd.Parameters.AddWithValue("@date", System.DateTime.Now.ToString());
-                cmd.Parameters.AddWithValue("@score", score);
-                cmd.Parameters.AddWithValue("@complete", finished);
-                cmd.ExecuteNonQuery();
+                conn.Open();
+                using (NpgsqlCommand cmd = new NpgsqlCommand())
+                {
+                    cmd.Connection = conn;
+                    cmd.CommandText = "CREATE TABLE IF NOT EXISTS " + Session.userName + " (index integer, date text, score integer, complete boolean);";
+                    cmd.ExecuteNonQuery();
+                    cmd.CommandText = "INSERT INTO " + Session.userName + " (index, date, score, complete) VALUES (@index, @date, @score, @complete);";
+                    cmd.Parameters.AddWithValue("@index", GameManager.courseNumber);
+                    cmd.Parameters.AddWithValue("@date", System.DateTime.Now.ToString());
+                    cmd.Parameters.AddWithValue("@score", score);
+                    cmd.Parameters.AddWithValue("@complete", finished);
+                    cmd.ExecuteNonQuery();
+                }
             }
         }
         if (!finished)

@@ -13,7 +13,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-public class userListButtonScript : MonoBehaviour
+public class userListButtonScript : MonoBehaviour, IPointerClickHandler
 {
     /// <summary>
     /// Found by the GM tag in Start, so ShowAdditionalInfo must not run before Start.
@@ -115,6 +115,7 @@ public class userListButtonScript : MonoBehaviour
         {
             Debug.Log("TEST");
             GameObject del = Instantiate(delButtonPrefab, Input.mousePosition, Quaternion.identity);        //instantiate the button that shows  up on a clikc
+            del.GetComponent<Button>().onClick.AddListener(delUser);                                        //the spawned button deletes this row's user
         }
     }
     public void ShowAdditionalInfo()        //called upon clicking ontop user in the list
@@ -211,6 +212,7 @@ public class userListButtonScript : MonoBehaviour
     private void RightClick() //shows the delete button where the mouse is
     {
         GameObject del = Instantiate(delButtonPrefab, Input.mousePosition, Quaternion.identity);        //upon clicking an instnatiate gameobject where the mouse is
+        del.GetComponent<Button>().onClick.AddListener(delUser);                                        //the spawned button deletes this row's user
     }
     public void OnPointerClick(PointerEventData eventData)                                              //called when the pointer clicks this object
     {

@@ -176,6 +176,11 @@ namespace UnityEngine.EventSystems
         public InputButton button;
         public PointerEventData(EventSystem eventSystem) { }
     }
+
+    public interface IPointerClickHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
 }
 
 namespace TMPro

@@ -221,7 +221,7 @@ public class AccountTests : World
         Assert.Equal(2, spawned.Count);
         Assert.Equal(new Vector3(30, 40, 0), spawned[1].transform.position);
 
-        button.delUser();
+        spawned[0].onClick.Invoke();
         Host.Frame();
         Assert.Equal(0, Accounts(user));
         Assert.False((bool)Sql(CourseDB, "SELECT EXISTS (SELECT * FROM information_schema.tables WHERE table_name = @n)", ("n", user)));

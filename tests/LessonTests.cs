@@ -321,6 +321,27 @@ public class LessonTests : World
     }
 
     [Fact]
+    public void ANameThatIsNoTableNameIsStillCounted()
+    {
+        string name = NewName("ann-");
+        AddAccount(name, "pass1");
+        SignedIn(name);
+        try
+        {
+            OpenCourseScene();
+            StartLesson(1, false);
+            Host.Frames(50);
+            Walk(0, -8);
+            Assert.Equal(-1, Ts.progress);
+            Assert.Equal(1, (int)Sql(SampleDB, "SELECT (username ->> 'numberOfCompleted')::int FROM account1 WHERE username ->> 'userName' = @n", ("n", name)));
+        }
+        finally
+        {
+            Sql(SampleDB, "DELETE FROM account1 WHERE username ->> 'userName' = @n", ("n", name));
+        }
+    }
+
+    [Fact]
     public void J18_PickedItemsAreCountedNamedShownAndListed()
     {
         OpenCourseScene();

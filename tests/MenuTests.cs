@@ -167,6 +167,14 @@ public class MenuTests : World
         Ui.soundMixer.GetFloat("SoundLevel", out sound);
         Ui.musicMixer.GetFloat("SoundLevel", out music);
         Assert.Equal((0f, 0f), (sound, music));
+        Assert.Equal((1f, 1f), (Ui.audio.soundSlider.value, Ui.audio.musicSlider.value));
+        Assert.Equal((1f, 1f), (PlayerPrefs.GetFloat("sounds"), PlayerPrefs.GetFloat("music")));
+
+        Host.Load(0);
+        Host.Frames(2);
+        Ui.soundMixer.GetFloat("SoundLevel", out sound);
+        Ui.musicMixer.GetFloat("SoundLevel", out music);
+        Assert.Equal((1f, 1f, 0f, 0f), (Ui.audio.soundSlider.value, Ui.audio.musicSlider.value, sound, music));
     }
 
     [Fact]
@@ -254,13 +262,15 @@ public class MenuTests : World
         Ui.translator.JustTranslate();
         Assert.Equal("Learning", Label(Ui.learnButton));
 
-        Host.Load(1);
-        Host.Frames(2);
+        Ui.courseList.GetChild(2).GetComponent<Button>().onClick.Invoke();
+        Host.Frames(100);
         Assert.Equal(1, Ui.language.value);
         Assert.Equal("Learning", Label(Ui.learnButton));
-        Ui.gm.LoadCourseSceneBased(1, 0);
-        Ui.translator.JustTranslate();
-        Assert.Equal("Walk to the board", Scenes.course.steps[0].currentTask);
+        Assert.Equal("Walk to the board", Ui.taskBar.GetChild(0).GetComponent<TextMeshProUGUI>().text);
+        Scenes.course.player.transform.position = new Vector3(0, 0, 5);
+        Host.Frames(50);
+        Assert.Equal("Take the key", Ui.taskBar.GetChild(0).GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("-The key is on the wall", Ui.taskBar.GetChild(3).GetComponent<TextMeshProUGUI>().text);
         Assert.Equal("Take the key_The board needs it", Scenes.course.steps[1].t[0].Info);
         Ui.translator.Localize(0);
         Assert.Equal("Подойдите к щиту", Scenes.course.steps[0].currentTask);

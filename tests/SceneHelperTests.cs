@@ -431,13 +431,13 @@ public class SceneHelperTests : World
 
 	public class Probe : RayCastable
 	{
-		public int enters, exits, casts;
+		public int enters, exits;
 		public override void HandleRayEnter() => enters++;
 		public override void HandleRayExit() => exits++;
-		public override void HandleCast() => casts++;
 	}
 
 	Probe probe;
+	int casts;
 	Transform eye;
 
 	void Aim()
@@ -448,6 +448,7 @@ public class SceneHelperTests : World
 			var target = At("Target", new Vector3(0, 0, 3));
 			target.AddComponent<BoxCollider>();
 			probe = target.AddComponent<Probe>();
+			probe.completedEvent.AddListener(() => casts++);
 		});
 		Host.Frame();
 	}
@@ -458,10 +459,12 @@ public class SceneHelperTests : World
 		Aim();
 		Assert.True(probe.enters > 0);
 		Press(KeyCode.E);
-		Assert.Equal(1, probe.casts);
+		Assert.Equal(1, casts);
 		At("Crate", new Vector3(0, 0, 1)).AddComponent<BoxCollider>();
 		Host.Frame();
 		Assert.Equal(1, probe.exits);
+		Press(KeyCode.E);
+		Assert.Equal(1, casts);
 	}
 
 	[Fact]

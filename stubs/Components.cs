@@ -20,7 +20,7 @@ namespace UnityEngine
 
     public class Light : Behaviour { }
 
-    public enum MaterialGlobalIlluminationFlags { None = 0, RealtimeEmissive = 1, BakedEmissive = 2, EmissiveIsBlack = 4 }
+    public enum MaterialGlobalIlluminationFlags { None = 0, RealtimeEmissive = 1 }
 
     public class Material : Object
     {
@@ -96,7 +96,7 @@ namespace UnityEngine.XR.Interaction.Toolkit
     public class XRInteractorLineVisual : Behaviour { }
     public static class InputHelpers
     {
-        public enum Button { None, Trigger, Grip, PrimaryButton }
+        public enum Button { None }
     }
 }
 

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's physics, written for this project from the scripts' calls:
-// box and sphere colliders with a shape in world space, trigger messages each fixed step, and
-// ray, line and sphere casts against those shapes. Nothing is simulated beyond that.
+// box colliders and character controllers with a shape in world space, trigger messages each
+// fixed step, and ray, line and sphere casts against those shapes. Nothing is simulated beyond that.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,8 +18,6 @@ namespace UnityEngine
         {
             var (a0, a1) = Bounds();
             var (b0, b1) = o.Bounds();
-            if (this is SphereCollider s && o is SphereCollider t)
-                return Vector3.Distance(s.Centre, t.Centre) <= s.WorldRadius + t.WorldRadius;
             return a0.x <= b1.x && a1.x >= b0.x && a0.y <= b1.y && a1.y >= b0.y && a0.z <= b1.z && a1.z >= b0.z;
         }
     }
@@ -33,19 +31,6 @@ namespace UnityEngine
             Vector3 c = transform.TransformPoint(center), s = Vector3.Scale(transform.lossyScale, size) / 2f;
             s = new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z));
             return (c - s, c + s);
-        }
-    }
-
-    public class SphereCollider : Collider
-    {
-        public Vector3 center = Vector3.zero;
-        public float radius = 0.5f;
-        internal Vector3 Centre => transform.TransformPoint(center);
-        internal float WorldRadius { get { Vector3 s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
-        internal override (Vector3, Vector3) Bounds()
-        {
-            Vector3 r = Vector3.one * WorldRadius;
-            return (Centre - r, Centre + r);
         }
     }
 
@@ -79,13 +64,12 @@ namespace UnityEngine
         public int value;
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };
-        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public static int NameToLayer(string layerName) => Array.IndexOf(names, layerName);
+        public static int NameToLayer(string layerName) => -1;
     }
 
     public static class Physics
     {
-        const int DefaultMask = ~(1 << 2);
+        const int DefaultMask = ~0;
         static readonly HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
         static IEnumerable<Collider> All() => Object.FindObjectsOfType<Collider>().Where(c => c.Live);

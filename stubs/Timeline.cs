@@ -35,7 +35,6 @@ namespace UnityEngine.Playables
             Play();
         }
         public void Pause() { state = PlayState.Paused; }
-        public void Stop() { state = PlayState.Paused; time = 0; }
 
         internal override void EngineUpdate()
         {
@@ -68,7 +67,7 @@ namespace UnityEngine.Timeline
     public class Marker : ScriptableObject, IMarker
     {
         public double time { get; set; }
-        public virtual void OnInitialize(TrackAsset aPent) { }
+        public virtual void OnInitialize(TrackAsset track) { }
     }
 
     public class MarkerTrack : TrackAsset

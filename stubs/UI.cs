@@ -19,7 +19,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
         public void RemoveAllListeners() => calls.Clear();
         public void Invoke() { foreach (var c in calls.ToArray()) c(); }
         internal override UnityEventBase Copy(Func<object, object> map)
@@ -172,7 +171,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData
     {
-        public enum InputButton { Left, Right, Middle }
+        public enum InputButton { Left, Right }
         public InputButton button;
         public PointerEventData(EventSystem eventSystem) { }
     }
@@ -201,7 +200,6 @@ namespace TMPro
         int current;
         public List<OptionData> options = new List<OptionData>();
         public UnityEvent<int> onValueChanged = new UnityEvent<int>();
-        public string shownText;
         public int value
         {
             get => current;
@@ -214,6 +212,6 @@ namespace TMPro
         }
         public void ClearOptions() { options.Clear(); current = 0; }
         public void AddOptions(List<string> texts) { foreach (var t in texts) options.Add(new OptionData(t)); }
-        public void RefreshShownValue() { shownText = options.Count > 0 ? options[current].text : null; }
+        public void RefreshShownValue() { }
     }
 }

@@ -104,7 +104,7 @@ public static class Scenes
     {
         var t = Go(name, parent).AddComponent<TextMeshProUGUI>();
         t.text = text;
-        if (id != null) t.gameObject.AddComponent<UUID>().ID = id;
+        if (id != null) Set(t.gameObject.AddComponent<UUID>(), "id", id);
         return t;
     }
 
@@ -385,7 +385,7 @@ public static class Scenes
     {
         var go = Go(id, lesson);
         go.transform.position = at;
-        go.AddComponent<UUID>().ID = id;
+        Set(go.AddComponent<UUID>(), "id", id);
         var box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;
         box.size = new Vector3(2, 2, 2);

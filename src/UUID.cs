@@ -16,6 +16,5 @@ public class UUID : MonoBehaviour
             }
             return id;
         }
-        set { id = value; }
     }
 }

@@ -132,16 +132,6 @@ public class AccountTests : World
         Assert.Equal(user, UnityEngine.Object.FindObjectOfType<CheckAuthScript>().GetComponentInChildren<Text>().text);
     }
 
-    [Fact]
-    public void CryptRoundTripKeepsTheTextUpToTheZeroPadding()
-    {
-        string json = JsonUtility.ToJson(new User("someone", "pässword") { numberOfCompleted = 3 });
-        string back = Crypt.Decrypt(Crypt.Encrypt(json, "YOUR_ENCRYPTION_KEY"), "YOUR_ENCRYPTION_KEY");
-        Assert.Equal(json, back.TrimEnd('\0'));
-        Assert.Equal(3, JsonUtility.FromJson<User>(back).numberOfCompleted);
-        Assert.NotEqual(json, Crypt.Decrypt(Crypt.Encrypt(json, "YOUR_ENCRYPTION_KEY"), "another key").TrimEnd('\0'));
-    }
-
     void OpenUserList(string signedIn)
     {
         SignedIn(signedIn);

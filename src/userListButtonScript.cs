@@ -147,7 +147,7 @@ public class userListButtonScript : MonoBehaviour, IPointerClickHandler
                     cmd2.Connection = conn2;
                     // EXISTS returns a single row with one boolean, which is read into hasTable.
                     cmd2.CommandText = "SELECT EXISTS (SELECT * FROM information_schema.tables WHERE table_name = @name);";
-                    cmd2.Parameters.AddWithValue("name", attachedUser.userName ?? string.Empty);
+                    cmd2.Parameters.AddWithValue("name", (attachedUser.userName ?? string.Empty).ToLowerInvariant());
                     NpgsqlDataReader dr2 = cmd2.ExecuteReader();
                     while (dr2.Read())
                     {

@@ -167,7 +167,7 @@ public class AccountTests : World
     [Fact]
     public void J5_DetailsShowCompleteRowsPerCourseAndBackClearsThem()
     {
-        user = NewName("details");
+        user = NewName("Carol");
         AddAccount(user, "secret1");
         Sql(CourseDB, "CREATE TABLE " + user + " (index integer, date text, score integer, complete boolean)");
         Sql(CourseDB, "INSERT INTO " + user + " VALUES (0, '2026-01-02', 6, true), (1, '2026-01-03', 1, false)");

@@ -29,7 +29,7 @@ public abstract class World : IDisposable
         Directory.Delete(data, true);
     }
 
-    /// <summary>A user name of the test's own: lower case, so that it is also its table's name.</summary>
+    /// <summary>A user name of the test's own; its table is named by the name in lower case.</summary>
     protected static string NewName(string prefix) => prefix + Guid.NewGuid().ToString("N").Substring(0, 8);
 
     protected static object Sql(string conn, string sql, params (string, object)[] values)

@@ -361,6 +361,33 @@ public class AuthScript : MonoBehaviour
             Debug.Log("EXISTS");
             Debug.Log(File.ReadAllBytes(path));
             user = JsonUtility.FromJson<User>(Crypt.Decrypt(File.ReadAllText(path) , password));
+            if (user != null)
+            {
+                // The file signs in only an account that the server holds with the same password,
+                // and the server's own record is the one kept.
+                using (NpgsqlConnection conn = new NpgsqlConnection(connString))
+                {
+                    conn.Open();
+                    using (NpgsqlCommand cmd = new NpgsqlCommand())
+                    {
+                        cmd.Connection = conn;
+                        cmd.CommandText = "SELECT username FROM account1 WHERE username ->> 'userName' = @userName;";
+                        cmd.Parameters.AddWithValue("@userName", user.userName);
+                        User saved = user;
+                        user = null;
+                        NpgsqlDataReader nr = cmd.ExecuteReader();
+                        while (nr.Read())
+                        {
+                            User row = JsonUtility.FromJson<User>(nr[0].ToString());
+                            if (row.password == saved.password)
+                            {
+                                user = row;
+                            }
+                        }
+                        nr.Close();
+                    }
+                }
+            }
         }
         else
         {

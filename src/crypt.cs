@@ -55,7 +55,7 @@ public static class Crypt
                     var decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
                     memoryStream.Close();
                     cryptoStream.Close();
-                    return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
+                    return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount).TrimEnd('\0');
                 }
             }
         }

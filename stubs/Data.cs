@@ -110,10 +110,10 @@ namespace UnityEngine
             t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
              .Where(f => !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField))));
 
-        /// <summary>Reads JSON into a new T; zero bytes left at the end of the text are ignored.</summary>
+        /// <summary>Reads JSON into a new T.</summary>
         public static T FromJson<T>(string json)
         {
-            json = (json ?? "").TrimEnd('\0', ' ', '\r', '\n');
+            json = (json ?? "").TrimEnd(' ', '\r', '\n');
             if (json.Length == 0) return default;
             using var doc = JsonDocument.Parse(json);
             return (T)Read(doc.RootElement, typeof(T));

@@ -115,9 +115,11 @@ public class AccountTests : World
         user = NewName("stay");
         AddAccount(user, "secret1");
         SignedIn(user);
+        Sql(SampleDB, "UPDATE account1 SET username = jsonb_set(username::jsonb, '{numberOfCompleted}', '3')::json WHERE username ->> 'userName' = @n", ("n", user));
         OpenMenu();
         var menu = Scenes.menu;
         Assert.Equal(user, menu.logged.text);
+        Assert.Equal("3", Sql(SampleDB, "SELECT username ->> 'numberOfCompleted' FROM account1 WHERE username ->> 'userName' = @n", ("n", user)));
         Assert.True(menu.logOutButton.gameObject.activeSelf);
         Assert.False(menu.signIn.activeSelf);
         menu.logOutButton.onClick.Invoke();
@@ -130,6 +132,11 @@ public class AccountTests : World
         Host.Load(1);
         Host.Frames(2);
         Assert.Equal(user, UnityEngine.Object.FindObjectOfType<CheckAuthScript>().GetComponentInChildren<Text>().text);
+
+        RemoveUser(user);
+        OpenMenu();
+        Assert.False(Scenes.menu.logOutButton.gameObject.activeSelf);
+        Assert.True(Scenes.menu.signIn.activeSelf);
     }
 
     void OpenUserList(string signedIn)

@@ -364,7 +364,7 @@ public class AuthScript : MonoBehaviour
             if (user != null)
             {
                 // The file signs in only an account that the server holds with the same password,
-                // and the server's own record is the one kept.
+                // and the server's own record is the one kept; any other file is forgotten.
                 using (NpgsqlConnection conn = new NpgsqlConnection(connString))
                 {
                     conn.Open();
@@ -386,6 +386,10 @@ public class AuthScript : MonoBehaviour
                         }
                         nr.Close();
                     }
+                }
+                if (user == null)
+                {
+                    File.Delete(path);
                 }
             }
         }

@@ -137,6 +137,7 @@ public class AccountTests : World
         OpenMenu();
         Assert.False(Scenes.menu.logOutButton.gameObject.activeSelf);
         Assert.True(Scenes.menu.signIn.activeSelf);
+        Assert.False(File.Exists(CurrentUserFile));
     }
 
     void OpenUserList(string signedIn)

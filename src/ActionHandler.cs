@@ -33,6 +33,10 @@ public class ActionHandler : MonoBehaviour
     void OnSceneUnLoaded(Scene scene)
     {
     }
+    void OnDestroy()
+    {
+        SceneManager.sceneUnloaded -= OnSceneUnLoaded;
+    }
     public void Rotation()
     {
         transform.Rotate(heldRotationVector * speed * Time.deltaTime);

@@ -48,7 +48,7 @@ public class LoggerScript : MonoBehaviour
 
     [SerializeField] private int violationsCount = 0;
 
-    [SerializeField] private int acceptableViolationsCount { get; set; } = 3;
+    [SerializeField] private int acceptableViolationsCount = 3;
 
     private void Start()
     {

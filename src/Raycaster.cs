@@ -5,8 +5,8 @@ public class Raycaster : MonoBehaviour {
     [SerializeField] RayCastable current;
 
     void ApplyCurrentRaycastable(RayCastable rc) {
-        if (current != rc)
-            RemoveCurrentRaycastable();
+        if (current == rc) return;
+        RemoveCurrentRaycastable();
 
         current = rc;
         current.HandleRayEnter();
@@ -34,8 +34,8 @@ public class Raycaster : MonoBehaviour {
                 ApplyCurrentRaycastable(rc);
                 return;
             }
-            RemoveCurrentRaycastable();
         }
+        RemoveCurrentRaycastable();
     }
 
     void FixedUpdate() {

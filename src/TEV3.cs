@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using TMPro;
 using Unity.XR.CoreUtils;
 using UnityEngine;
@@ -25,6 +26,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
     private OutlineColorHandler o;
 
     private List<NewOutline.Outline> linkedOutlines = new List<NewOutline.Outline>();
+    private List<NewOutline.Outline> sourceOutlines = new List<NewOutline.Outline>();
 
     [SerializeField] private bool VR;
 
@@ -351,7 +353,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
             if (asset.markerTrack.GetMarkerCount() > 0)
             {
                 int i = 0;
-                foreach (SignalEmitter marker in asset.markerTrack.GetMarkers())
+                foreach (SignalEmitter marker in asset.markerTrack.GetMarkers().OfType<SignalEmitter>().ToArray())
                 {
                     // We only want to replace Signal Markers, so ignore everything else
                     if (marker.asset == mainSignalAsset && marker.time != asset.duration)
@@ -566,13 +568,13 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         {
             HandTouched = true;
         }
-        ts.SetGreen(true);
         ts.SetFullOpacity();
         if (other.tag == "Player" || other.tag == "User")
         {
             if (ts.progress == stage)
             {
                 // Set colors for green borders in TaskBar 
+                ts.SetGreen(true);
                 interactable = true;
 
                 playerEnteredTriggerEvent.Invoke();
@@ -692,6 +694,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
         var sourceOutline = g.GetComponent<NewOutline.Outline>();
         if(sourceOutline != null)
         {
+            sourceOutlines.Add(sourceOutline);
             linkedOutlines.Add(sourceOutline);
             return;
         }
@@ -706,7 +709,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
     {
         foreach (NewOutline.Outline h in linkedOutlines)
         {
-            Destroy(h);
+            if (!sourceOutlines.Contains(h)) Destroy(h);
         }
         linkedOutlines.Clear();
         HDRPOutlined = false;
@@ -840,7 +843,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                 progressSlider.gameObject.SetActive(true);
                 greenBack.color = yellowBackColor;
                 Play();
-                if (!currentAudioSource.isPlaying)
+                if (currentAudioSource && !currentAudioSource.isPlaying)
                 {
                     PlayAudio();
                 }
@@ -1208,7 +1211,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
     {
         while (true)
         {
-            StagedMoving2();
+            stagedM = StartCoroutine(StagedMoving2());
             yield return null;
         }
     }
@@ -1326,7 +1329,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                     SetHDRPOutlineWhite();
                     outLined = true;
                 }
-                if (!colliderEnabled)
+                if (!colliderEnabled && !IsInvoking(nameof(EnableCollider)))
                 {
                     Invoke(nameof(EnableCollider), 0.75f);
                 }

@@ -44,13 +44,13 @@ public class TextureChanger : MonoBehaviour
     public void ChangeTexture(int lang)     //which language is activated
     { 
 
-        // When ReplaceMaterial is true, both texture and material replacement are skipped, but the
-        // sprite and object steps below still run.
-        if (!ReplaceMaterial)               //first we check if we need to replace the whole material 
+        // When ReplaceMaterial is true, only the material is replaced; the sprite and object steps
+        // below run either way.
+        if (!ReplaceMaterial || materials.Length!=0)               //first we check if we need to replace the whole material 
         {
-            // Texture replacement takes precedence: if mainTextures has any entries, materials is
-            // never used, even when the entry for lang is null.
-            if(tex.mainTextures.Length != 0)//we check if we need to replace main textures
+            // Unless ReplaceMaterial is set, texture replacement takes precedence: if mainTextures has
+            // any entries, materials is never used, even when the entry for lang is null.
+            if(!ReplaceMaterial && tex.mainTextures.Length != 0)//we check if we need to replace main textures
             {
                 // Assigning to tex.m changes that material for every renderer that uses it, not
                 // just this object.

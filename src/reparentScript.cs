@@ -5,7 +5,7 @@ public class reparentScript : MonoBehaviour
    public GameObject parent;
    public GameObject child;
    public GameObject ObjectToActivate;
-   private Transform startPos;
+   private Pose startPos;
    public Transform desiredPos;
    private InventoryMenu inventory;
 
@@ -16,7 +16,7 @@ public class reparentScript : MonoBehaviour
 
    private void Start()
    {
-      startPos = child.transform;
+      startPos = new Pose(child.transform.position, child.transform.rotation);
 
       inventory = FindObjectOfType<InventoryMenu>();
       session = inventory.Session;
@@ -27,7 +27,7 @@ public class reparentScript : MonoBehaviour
       child.transform.SetParent(parent.transform);
       child.transform.position = startPos.position;
       child.transform.rotation = startPos.rotation;
-      startPos = child.transform;
+      startPos = new Pose(child.transform.position, child.transform.rotation);
    }
 
    public void UnParent()
@@ -35,7 +35,7 @@ public class reparentScript : MonoBehaviour
       child.transform.SetParent(null);
       child.transform.position = startPos.position;
       child.transform.rotation = startPos.rotation;
-      startPos = child.transform;
+      startPos = new Pose(child.transform.position, child.transform.rotation);
    }
 
    public void SetPosition()

@@ -188,6 +188,7 @@ namespace UnityEngine
         public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; }
         public void Invoke(string methodName, float time) =>
             Engine.invokes.Add((this, methodName, Time.time + time));
+        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => i.target == this && i.method == methodName);
     }
 
     public sealed class Coroutine

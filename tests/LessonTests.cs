@@ -57,6 +57,9 @@ public class LessonTests : World
     public void J13_J14_StepsGoInOrderThroughTheTaskBarToTheEnd()
     {
         OpenCourseScene();
+        var back = C.steps[5].t[0].TimeLineClip;       // a marker of another kind on the last step's timeline
+        back.CreateMarkerTrack();
+        back.markerTrack.CreateMarker(typeof(UnityEngine.Timeline.Marker), 0.1);
         StartLesson(0, false);
         var s = C.steps;
         Host.Frames(100);
@@ -129,6 +132,23 @@ public class LessonTests : World
         Assert.Null(Bar(1));
         Press(KeyCode.E);
         Assert.Equal(1, Ts.progress);
+    }
+
+    [Fact]
+    public void AHeldStepNeedsNoAudioSource()
+    {
+        OpenCourseScene();
+        UnityEngine.Object.Destroy(C.steps[4].GetComponent<AudioSource>());
+        Host.Frame();
+        StartLesson(0, false);
+        Ts.SetStage(4);
+        Host.Frames(50);
+        Walk(0, 10);
+        var log = new StringWriter();
+        Debug.output = log;
+        Press(KeyCode.E, 80);
+        Assert.Equal(5, Ts.progress);
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]
@@ -379,6 +399,7 @@ public class LessonTests : World
         Assert.Equal(new Vector3(1, 2, 3), key.position);
         pick.UnParent();
         Assert.Null(key.parent);
+        Assert.Equal(new Vector3(0, 0, 10), key.position);     // back where it started
         pick.ReParent();
         Assert.Same(hand.transform, key.parent);
         pick.ReReplace();

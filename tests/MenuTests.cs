@@ -248,6 +248,8 @@ public class MenuTests : World
     public void J12_LocalizeTranslatesMenuTaskBarCoursesFontsAndPictures()
     {
         OpenMenu();
+        var materials = new[] { new Material(), new Material() };
+        Scenes.Set(Scenes.Set(Ui.poster.GetComponent<TextureChanger>(), "ReplaceMaterial", true), "materials", materials);
         Assert.Equal("Обучение", Label(Ui.learnButton));
         Ui.language.value = 1;
         Assert.Equal("Learning", Label(Ui.learnButton));
@@ -256,6 +258,7 @@ public class MenuTests : World
         Assert.Equal("Choose a course in the menu", Ui.taskBar.GetChild(0).GetComponent<TextMeshProUGUI>().text);
         Assert.Equal("Switchboard check", Label(Ui.courseList.GetChild(2)));
         Assert.Same(Ui.posterSprites[1], Ui.poster.sprite);
+        Assert.Same(materials[1], Ui.poster.material);
         Assert.Equal(1, PlayerPrefs.GetInt("Lang"));
 
         Ui.learnButton.transform.GetChild(0).GetComponent<TextMeshProUGUI>().text = "changed";

@@ -426,7 +426,7 @@ public class SceneHelperTests : World
 	{
 		var cam = Orbit(-3f);       // the wall's near face 2.9 from the target
 		Host.Frame();
-		Assert.True(cam.position.magnitude < 2.9f, "camera at " + cam.position);
+		Near(2.9f, cam.position.magnitude, 0.01f);
 	}
 
 	public class Probe : RayCastable
@@ -465,6 +465,17 @@ public class SceneHelperTests : World
 		Assert.Equal(1, probe.exits);
 		Press(KeyCode.E);
 		Assert.Equal(1, casts);
+	}
+
+	[Fact]
+	public void RaycasterExitsWhenTheRayHitsNothing()
+	{
+		Aim();
+		eye.rotation = Quaternion.Euler(0, 180, 0);
+		Host.Frame();
+		Assert.Equal(1, probe.exits);
+		Press(KeyCode.E);
+		Assert.Equal(0, casts);
 	}
 
 	[Fact]

@@ -13,7 +13,7 @@ public class AudioManager : MonoBehaviour
     public Slider musicSlider;
     public AudioMixer musicMixer;
 
-    void Awake()
+    void OnEnable()
     {
         soundSlider.onValueChanged.AddListener(delegate 
         {

@@ -17,7 +17,7 @@ public class CourseButtonsTranslator : MonoBehaviour
     void Start()
     {
         AddTmps(holder);
-        lines = textSource.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        lines = textSource.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
         currentDictionary = new string[lines.Length];
     }
     private void AddTmps(Transform t)

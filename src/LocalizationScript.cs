@@ -264,7 +264,7 @@ public class LocalizationScript : MonoBehaviour
         ReadStats(statSource);
 
         newStatList = new List<string>();
-        string[] mtasksArray = t.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        string[] mtasksArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
         if (mtasksArray.Length == 1)
         {
             for (int i = 0; i < statList.Count; i++)
@@ -283,19 +283,16 @@ public class LocalizationScript : MonoBehaviour
         else if (statList.Count < (mtasksArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in mtasksArray)
+            foreach (var s in Array.FindAll(mtasksArray, l => l != ""))
             {
                 string[] mainTaskParts = s.Split(';');
                 joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
             }
             for (int i = 0; i < statList.Count; i++)
             {
-                for (int j = 0; j < joinList.Count; j++)
+                if (!joinList.Contains(statList[i]))
                 {
-                    if (statList[i] == joinList[i])
-                    {
-                        newStatList.Add(statList[i]);
-                    }
+                    newStatList.Add(statList[i]);
                 }
             }
         }
@@ -307,7 +304,7 @@ public class LocalizationScript : MonoBehaviour
         ReadTaskBar(taskBarContainer);
 
         newTaskBarList = new List<string>();
-        string[] mtasksArray = t.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        string[] mtasksArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
         if (mtasksArray.Length == 1)
         {
             for (int i = 0; i < taskBarList.Count; i++)
@@ -326,19 +323,16 @@ public class LocalizationScript : MonoBehaviour
         else if (taskBarList.Count < (mtasksArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in mtasksArray)
+            foreach (var s in Array.FindAll(mtasksArray, l => l != ""))
             {
                 string[] mainTaskParts = s.Split(';');
                 joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
             }
             for (int i = 0; i < taskBarList.Count; i++)
             {
-                for (int j = 0; j < joinList.Count; j++)
+                if (!joinList.Contains(taskBarList[i]))
                 {
-                    if (taskBarList[i] == joinList[i])
-                    {
-                        newTaskBarList.Add(taskBarList[i]);
-                    }
+                    newTaskBarList.Add(taskBarList[i]);
                 }
             }
         }
@@ -350,7 +344,7 @@ public class LocalizationScript : MonoBehaviour
         ReadTextMenu(mainMenuContainer);
 
         newMainMenuList = new List<string>();
-        string[] mtasksArray = t.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        string[] mtasksArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
         if (mtasksArray.Length == 1)
         {
             for (int i = 0; i < mainMenuList.Count; i++)
@@ -369,19 +363,16 @@ public class LocalizationScript : MonoBehaviour
         else if (mainMenuList.Count < (mtasksArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in mtasksArray)
+            foreach (var s in Array.FindAll(mtasksArray, l => l != ""))
             {
                 string[] mainTaskParts = s.Split(';');
                 joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
             }
             for (int i = 0; i < mainMenuList.Count; i++)
             {
-                for (int j = 0; j < joinList.Count; j++)
+                if (!joinList.Contains(mainMenuList[i]))
                 {
-                    if (mainMenuList[i] == joinList[i])
-                    {
-                        newMainMenuList.Add(mainMenuList[i]);
-                    }
+                    newMainMenuList.Add(mainMenuList[i]);
                 }
             }
         }
@@ -400,10 +391,10 @@ public class LocalizationScript : MonoBehaviour
         newInfoList = new List<string>();
         newLogList = new List<string>();
 
-        string[] mtasksArray = mt.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-        string[] stasksArray = st.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-        string[] infoArray = inf.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
-        string[] logArray = l.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        string[] mtasksArray = mt.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+        string[] stasksArray = st.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+        string[] infoArray = inf.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+        string[] logArray = l.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
 
         if (mtasksArray.Length == 1)
         {
@@ -422,19 +413,16 @@ public class LocalizationScript : MonoBehaviour
         else if (mainTasksList.Count < (mtasksArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in mtasksArray)
+            foreach (var s in Array.FindAll(mtasksArray, l => l != ""))
             {
                 string[] mainTaskParts = s.Split(';');
                 joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
             }
             for (int i = 0; i < mainTasksList.Count; i++)
             {
-                for (int j = 0; j < joinList.Count; j++)
+                if (!joinList.Contains(mainTasksList[i]))
                 {
-                    if (mainTasksList[i] == joinList[i])
-                    {
-                        newMainTasksList.Add(mainTasksList[i]);
-                    }
+                    newMainTasksList.Add(mainTasksList[i]);
                 }
             }
         }
@@ -456,19 +444,16 @@ public class LocalizationScript : MonoBehaviour
         else if (subTasksList.Count < (stasksArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in stasksArray)
+            foreach (var s in Array.FindAll(stasksArray, l => l != ""))
             {
                 string[] subTaskParts = s.Split(';');
                 joinList.Add(subTaskParts[0] + ";" + subTaskParts[1] + ";");
             }
             for (int i = 0; i < subTasksList.Count; i++)
             {
-                for (int j = 0; j < joinList.Count; j++)
+                if (!joinList.Contains(subTasksList[i]))
                 {
-                    if (subTasksList[i] == joinList[i])
-                    {
-                        newSubTasksList.Add(subTasksList[i]);
-                    }
+                    newSubTasksList.Add(subTasksList[i]);
                 }
             }
         }
@@ -490,19 +475,16 @@ public class LocalizationScript : MonoBehaviour
         else if (infoList.Count < (infoArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in infoArray)
+            foreach (var s in Array.FindAll(infoArray, l => l != ""))
             {
                 string[] infoParts = s.Split(';');
                 joinList.Add(infoParts[0] + ";" + infoParts[1] + ";");
             }
             for (int i = 0; i < infoList.Count; i++)
             {
-                for (int j = 0; j < joinList.Count; j++)
+                if (!joinList.Contains(infoList[i]))
                 {
-                    if (infoList[i] == joinList[i])
-                    {
-                        newInfoList.Add(infoList[i]);
-                    }
+                    newInfoList.Add(infoList[i]);
                 }
             }
         }
@@ -525,19 +507,16 @@ public class LocalizationScript : MonoBehaviour
         else if (logList.Count < (logArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in logArray)
+            foreach (var s in Array.FindAll(logArray, l => l != ""))
             {
                 string[] logParts = s.Split(';');
                 joinList.Add(logParts[0] + ";" + logParts[1] + ";");
             }
             for (int i = 0; i < logList.Count; i++)
             {
-                for (int j = 0; j < joinList.Count; j++)
+                if (!joinList.Contains(logList[i]))
                 {
-                    if (logList[i] == joinList[i])
-                    {
-                        newLogList.Add(logList[i]);
-                    }
+                    newLogList.Add(logList[i]);
                 }
             }
         }
@@ -549,7 +528,7 @@ public class LocalizationScript : MonoBehaviour
         ReadGM();
 
         newGMList = new List<string>();
-        string[] mtasksArray = t.text.Split(new string[] { Environment.NewLine }, StringSplitOptions.None);
+        string[] mtasksArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
         if (mtasksArray.Length == 1)
         {
             for (int i = 0; i < GMList.Count; i++)
@@ -568,19 +547,16 @@ public class LocalizationScript : MonoBehaviour
         else if (GMList.Count < (mtasksArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in mtasksArray)
+            foreach (var s in Array.FindAll(mtasksArray, l => l != ""))
             {
                 string[] mainTaskParts = s.Split(';');
                 joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
             }
             for (int i = 0; i < GMList.Count; i++)
             {
-                for (int j = 0; j < joinList.Count; j++)
+                if (!joinList.Contains(GMList[i]))
                 {
-                    if (GMList[i] == joinList[i])
-                    {
-                        newGMList.Add(GMList[i]);
-                    }
+                    newGMList.Add(GMList[i]);
                 }
             }
         }

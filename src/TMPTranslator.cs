@@ -33,9 +33,9 @@ public class TMPTranslator : MonoBehaviour
     {
         
         AddTMPS(menuSource);                        //we call fucntion to get all the components into a list
-        // Splits only on the platform's newline sequence and keeps empty entries, so each line of
-        // the asset maps to one index in all three arrays.
-        MenuAllText = menuTextAsset.text.Split(new string[] {System.Environment.NewLine }, System.StringSplitOptions.None);
+        // Splits on CRLF and LF alike and drops empty lines, so each line of the asset that holds
+        // text maps to one index in all three arrays.
+        MenuAllText = menuTextAsset.text.Split(new string[] {"\r\n", "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
         currentLang = new string[MenuAllText.Length];
         MainMenuIDs = new string[MenuAllText.Length];
     }

@@ -28,16 +28,16 @@ public class TasksTranslator : MonoBehaviour
     {
         tev3List = new List<TEV3>();
         AddTEV3S(TEV3Source);
-        MText = mTextAsset.text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-        SText = sTextAsset.text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-        IText = iTextAsset.text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-        LText = lTextAsset.text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
-        StartUpText = beforeInitTestAsset.text.Split(new[] { Environment.NewLine }, StringSplitOptions.None);
+        MText = mTextAsset.text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+        SText = sTextAsset.text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+        IText = iTextAsset.text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+        LText = lTextAsset.text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+        StartUpText = beforeInitTestAsset.text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
         currentM = new string[MText.Length];
         currentS = new string[MText.Length];
         currentI = new string[MText.Length];
         currentL = new string[MText.Length];
-        currentBS = new string[9];
+        currentBS = new string[StartUpText.Length];
         MainIdS = new string[MText.Length];
         SubIds = new string[SText.Length];
         InfoIds = new string[IText.Length];

@@ -3,8 +3,8 @@
  * resolution and VSync controls to their setters, Start restores saved values into the screen and
  * the controls, and each setter applies a change and saves it. The saved keys are
  * currentResolution (an index into Screen.resolutions), VSync (vSyncCount) and fS (the full-screen
- * flag stored as text). When vr is set, the listeners are not wired, VSync is turned off and every
- * setter returns at once.
+ * flag stored as text). When vr is set, the listeners are not wired, VSync is turned off, Start
+ * restores nothing and every setter returns at once.
  */
 using UnityEngine;
 using System;
@@ -54,7 +54,7 @@ public class VideoManager : MonoBehaviour
     }
     private void Start()
     {
-        
+        if(vr)return;
         InitializeManager();
         // GetInt returns 0 when VSync was never saved, so a first run starts with VSync off.
         QualitySettings.vSyncCount = PlayerPrefs.GetInt("VSync");

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using TMPro;
 using UnityEngine;
@@ -175,6 +176,14 @@ public class MenuTests : World
         Ui.soundMixer.GetFloat("SoundLevel", out sound);
         Ui.musicMixer.GetFloat("SoundLevel", out music);
         Assert.Equal((1f, 1f, 0f, 0f), (Ui.audio.soundSlider.value, Ui.audio.musicSlider.value, sound, music));
+
+        // disabled and enabled again, the sliders still set and save
+        Ui.audio.enabled = false;
+        Ui.audio.enabled = true;
+        Ui.audio.musicSlider.value = 0.1f;
+        Ui.musicMixer.GetFloat("SoundLevel", out music);
+        Assert.Equal(-20f, music, 3);
+        Assert.Equal(0.1f, PlayerPrefs.GetFloat("music"), 4);
     }
 
     [Fact]
@@ -207,16 +216,14 @@ public class MenuTests : World
     public void TheVrFlagTurnsVideoSettingsOff()
     {
         QualitySettings.vSyncCount = 1;
+        PlayerPrefs.SetInt("VSync", 1);
         VideoManager video = null;
         Host.Build(() =>
         {
-            var go = Scenes.Go("Video");
-            video = go.AddComponent<VideoManager>();
+            video = Scenes.Go("Video").AddComponent<VideoManager>();
             Scenes.Set(video, "vr", true);
-            video.resolutionDropDown = go.AddComponent<TMPro.TMP_Dropdown>();
-            video.qualityDropDown = video.resolutionDropDown;
-            Scenes.Set(video, "VSyncSlider", go.AddComponent<Slider>());
         });
+        Host.Frame();
         Assert.Equal(0, QualitySettings.vSyncCount);
         Screen.fullScreen = true;
         video.SetFullScreen(false);
@@ -275,5 +282,18 @@ public class MenuTests : World
         Ui.translator.Localize(0);
         Assert.Equal("Подойдите к щиту", Scenes.course.steps[0].currentTask);
         Assert.Equal("Cyrillic", Ui.taskBar.GetChild(0).GetComponent<TextMeshProUGUI>().font.name);
+
+        // language files with CRLF line ends, one line more and a final newline
+        string dir = Path.Combine(data, "Assets/Resources/Lang2"), current = Directory.GetCurrentDirectory();
+        Directory.CreateDirectory(dir);
+        foreach (var f in Directory.GetFiles(Path.Combine(Scenes.Root(), "Assets/Resources/Lang2")))
+            File.WriteAllText(Path.Combine(dir, Path.GetFileName(f)), File.ReadAllText(f).Replace("\n", "\r\n") + "\r\nmore;x;y\r\n");
+        Directory.SetCurrentDirectory(data);
+        try { OpenMenu(); }
+        finally { Directory.SetCurrentDirectory(current); }
+        Ui.language.value = 1;
+        Assert.Equal("Learning", Label(Ui.learnButton));
+        Assert.Equal("Tasks", Ui.taskBar.GetChild(7).GetComponent<TextMeshProUGUI>().text);
+        Assert.Equal("Switchboard check", Label(Ui.courseList.GetChild(2)));
     }
 }

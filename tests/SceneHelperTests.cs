@@ -591,7 +591,7 @@ public class SceneHelperTests : World
 	static readonly string menuCsv = Path.Combine(Scenes.Root(), "Assets/Resources/Lang2/MainMenu.csv");
 
 	// LocalizationScript.WriteMenu over a copy of MainMenu.csv: the copy's lines after its Start
-	string[] WriteMenu(params (string id, string text)[] texts)
+	string[] WriteMenu(string end, params (string id, string text)[] texts)
 	{
 		string dir = Path.Combine(data, "loc" + System.Guid.NewGuid().ToString("N")), file = Path.Combine(dir, "Assets/Resources/Lang2/MainMenu.csv");
 		Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -604,7 +604,7 @@ public class SceneHelperTests : World
 			var loc = Go("Localization").AddComponent<LocalizationScript>();
 			loc.WriteMenu = true;
 			loc.mainMenuContainer = menu;
-			loc.MenuTextAsset = new TextAsset(File.ReadAllText(menuCsv));
+			loc.MenuTextAsset = new TextAsset(File.ReadAllText(menuCsv) + end);
 		});
 		string current = Directory.GetCurrentDirectory();
 		Directory.SetCurrentDirectory(dir);
@@ -619,9 +619,12 @@ public class SceneHelperTests : World
 	public void WriteMenuAppendsTheScenesNewTexts()
 	{
 		string[] before = File.ReadAllLines(menuCsv);
-		var lines = WriteMenu(Known(before.Length).Concat(new[] { ("menu.new1", "Новое"), ("menu.new2", "Ещё") }).ToArray());
+		var lines = WriteMenu("", Known(before.Length).Concat(new[] { ("menu.new1", "Новое"), ("menu.new2", "Ещё") }).ToArray());
 		Assert.Equal(before, lines.Take(before.Length));
 		Assert.Equal(new[] { "menu.new1;Новое;", "menu.new2;Ещё;" }, lines.Skip(lines.Length - 2));
+
+		// a scene with fewer texts than the file, whose text ends with a newline: only the new text, once
+		Assert.Equal(before.Append("menu.new1;Новое;"), WriteMenu("\n", Known(2).Append(("menu.new1", "Новое")).ToArray()));
 	}
 
 	[Fact]

@@ -275,7 +275,7 @@ public class LocalizationScript : MonoBehaviour
         }
         if (statList.Count >= (mtasksArray.Length))
         {
-            for (int i = (mtasksArray.Length - 1); i < statList.Count; i++)
+            for (int i = Array.FindAll(mtasksArray, l => l != "").Length; i < statList.Count; i++)
             {
                 newStatList.Add(statList[i]);
             }
@@ -315,7 +315,7 @@ public class LocalizationScript : MonoBehaviour
         }
         if (taskBarList.Count >= (mtasksArray.Length))
         {
-            for (int i = (mtasksArray.Length - 1); i < taskBarList.Count; i++)
+            for (int i = Array.FindAll(mtasksArray, l => l != "").Length; i < taskBarList.Count; i++)
             {
                 newTaskBarList.Add(taskBarList[i]);
             }
@@ -355,7 +355,7 @@ public class LocalizationScript : MonoBehaviour
         }
         if (mainMenuList.Count >= (mtasksArray.Length))
         {
-            for (int i = (mtasksArray.Length - 1); i < mainMenuList.Count; i++)
+            for (int i = Array.FindAll(mtasksArray, l => l != "").Length; i < mainMenuList.Count; i++)
             {
                 newMainMenuList.Add(mainMenuList[i]);
             }
@@ -405,7 +405,7 @@ public class LocalizationScript : MonoBehaviour
         }
         else if (mainTasksList.Count >= (mtasksArray.Length - 1))
         {
-            for (int i = (mtasksArray.Length - 1); i < mainTasksList.Count; i++)
+            for (int i = Array.FindAll(mtasksArray, l => l != "").Length; i < mainTasksList.Count; i++)
             {
                 newMainTasksList.Add(mainTasksList[i]);
             }
@@ -436,7 +436,7 @@ public class LocalizationScript : MonoBehaviour
         }
         else if (subTasksList.Count >= (stasksArray.Length - 1))
         {
-            for (int i = (stasksArray.Length - 1); i < subTasksList.Count; i++)
+            for (int i = Array.FindAll(stasksArray, l => l != "").Length; i < subTasksList.Count; i++)
             {
                 newSubTasksList.Add(subTasksList[i]);
             }
@@ -467,7 +467,7 @@ public class LocalizationScript : MonoBehaviour
         }
         else if (infoList.Count >= (infoArray.Length - 1))
         {
-            for (int i = (infoArray.Length - 1); i < infoList.Count; i++)
+            for (int i = Array.FindAll(infoArray, l => l != "").Length; i < infoList.Count; i++)
             {
                 newInfoList.Add(infoList[i]);
             }
@@ -499,7 +499,7 @@ public class LocalizationScript : MonoBehaviour
         }
         if (logList.Count >= (logArray.Length - 1))
         {
-            for (int i = (logArray.Length - 1); i < logList.Count; i++)
+            for (int i = Array.FindAll(logArray, l => l != "").Length; i < logList.Count; i++)
             {
                 newLogList.Add(logList[i]);
             }
@@ -539,7 +539,7 @@ public class LocalizationScript : MonoBehaviour
         }
         if (GMList.Count >= (mtasksArray.Length - 1))
         {
-            for (int i = (mtasksArray.Length - 1); i < GMList.Count; i++)
+            for (int i = Array.FindAll(mtasksArray, l => l != "").Length; i < GMList.Count; i++)
             {
                 newGMList.Add(GMList[i]);
             }

@@ -37,7 +37,7 @@ public class TasksTranslator : MonoBehaviour
         currentS = new string[MText.Length];
         currentI = new string[MText.Length];
         currentL = new string[MText.Length];
-        currentBS = new string[StartUpText.Length];
+        currentBS = new string[Math.Max(9, StartUpText.Length)];
         MainIdS = new string[MText.Length];
         SubIds = new string[SText.Length];
         InfoIds = new string[IText.Length];

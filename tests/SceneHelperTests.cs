@@ -631,8 +631,7 @@ public class SceneHelperTests : World
 	{
 		string[] before = File.ReadAllLines(menuCsv);
 		var lines = WriteMenu("", Known(before.Length).Concat(new[] { ("menu.new1", "Новое"), ("menu.new2", "Ещё") }).ToArray());
-		Assert.Equal(before, lines.Take(before.Length));
-		Assert.Equal(new[] { "menu.new1;Новое;", "menu.new2;Ещё;" }, lines.Skip(lines.Length - 2));
+		Assert.Equal(before.Concat(new[] { "menu.new1;Новое;", "menu.new2;Ещё;" }), lines);
 
 		// a scene with fewer texts than the file, whose text ends with a newline: only the new text, once
 		Assert.Equal(before.Append("menu.new1;Новое;"), WriteMenu("\n", Known(2).Append(("menu.new1", "Новое")).ToArray()));

@@ -46,34 +46,33 @@ public class reparentScript : MonoBehaviour
 
    public void PickItem()
    {
-        Test();
+        AddItem();
    }
 
-   private void Test() {
-      string[] dello = new string[PlayerPrefsX.GetStringArray(session.userName + "_NAMES").Length];
-      dello = PlayerPrefsX.GetStringArray(session.userName + "_NAMES");
+   private void AddItem() {
+      string[] names = PlayerPrefsX.GetStringArray(session.userName + "_NAMES");
 
-      if (dello == null || dello.Length == 0)
+      if (names == null || names.Length == 0)
       {
-        System.Array.Resize<string>(ref dello, dello.Length + 1);
-        dello[dello.Length - 1] = session.userName + "_" + ItemName;
-        PlayerPrefsX.SetStringArray(session.userName + "_NAMES", dello);
+        System.Array.Resize<string>(ref names, names.Length + 1);
+        names[names.Length - 1] = session.userName + "_" + ItemName;
+        PlayerPrefsX.SetStringArray(session.userName + "_NAMES", names);
       }
 
-      int length = 0;
-      for (int i = 0; i < dello.Length; i++)
+      int count = 0;
+      for (int i = 0; i < names.Length; i++)
       {
-        if (dello[i].Replace(session.userName + "_", "") == ItemName)
+        if (names[i].Replace(session.userName + "_", "") == ItemName)
         {
-          length++;
+          count++;
         }
       }
 
-      if (length <= 0 && length == 0)
+      if (count <= 0 && count == 0)
       {
-        System.Array.Resize<string>(ref dello, dello.Length + 1);
-        dello[dello.Length - 1] = session.userName + "_" + ItemName;
-        PlayerPrefsX.SetStringArray(session.userName + "_NAMES", dello);
+        System.Array.Resize<string>(ref names, names.Length + 1);
+        names[names.Length - 1] = session.userName + "_" + ItemName;
+        PlayerPrefsX.SetStringArray(session.userName + "_NAMES", names);
       }
 
       if (PlayerPrefs.HasKey(session.userName + "_" + ItemName))

@@ -120,34 +120,34 @@ public class ActionHandler : MonoBehaviour
     }
     async void SetSelfTransformAsync()
     {
-        string s01 = JsonUtility.ToJson(this.transform.localPosition);
-        string s02 = JsonUtility.ToJson(this.transform.localRotation);
-        string s03 = JsonUtility.ToJson(this.transform.localScale);
-        string n = gameObject.name;
+        string position = JsonUtility.ToJson(this.transform.localPosition);
+        string rotation = JsonUtility.ToJson(this.transform.localRotation);
+        string scale = JsonUtility.ToJson(this.transform.localScale);
+        string objectName = gameObject.name;
         await Task.Run(() =>
         {
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
             }
-            File.WriteAllText(path + "/" + n + "pos.zxc", s01 + System.Environment.NewLine + s02 + System.Environment.NewLine + s03);
+            File.WriteAllText(path + "/" + objectName + "pos.zxc", position + System.Environment.NewLine + rotation + System.Environment.NewLine + scale);
         });
     }
     public async void SetChildTransformAsync(Transform t)
     {
         foreach (Transform child in t)
         {
-            string s = JsonUtility.ToJson(child.localPosition);
-            string s1 = JsonUtility.ToJson(child.localRotation);
-            string s2 = JsonUtility.ToJson(child.localScale);
-            string n = child.gameObject.name + child.parent.name;
+            string position = JsonUtility.ToJson(child.localPosition);
+            string rotation = JsonUtility.ToJson(child.localRotation);
+            string scale = JsonUtility.ToJson(child.localScale);
+            string objectName = child.gameObject.name + child.parent.name;
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
             }
             await Task.Run(() =>
             {
-                System.IO.File.WriteAllText(path + "/" + n + "pos.zxc", s + System.Environment.NewLine + s1 + System.Environment.NewLine + s2);
+                System.IO.File.WriteAllText(path + "/" + objectName + "pos.zxc", position + System.Environment.NewLine + rotation + System.Environment.NewLine + scale);
             });
             SetChildTransformAsync(child);
         }

@@ -23,7 +23,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     public List<GameObject> outlinedObjects;
 
-    private OutlineColorHandler o;
+    private OutlineColorHandler outlineColorHandler;
 
     private List<NewOutline.Outline> linkedOutlines = new List<NewOutline.Outline>();
     private List<NewOutline.Outline> sourceOutlines = new List<NewOutline.Outline>();
@@ -285,7 +285,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
         outlineLayer = LayerMask.NameToLayer("Selection");
         outlinedObjects = new List<GameObject>();
-        o = FindObjectOfType<OutlineColorHandler>();
+        outlineColorHandler = FindObjectOfType<OutlineColorHandler>();
 
         actionCompleteEvent.AddListener(DisableArrow);
         OnCurrentStageBegan.AddListener(EnableArrow);
@@ -503,7 +503,6 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
                 Play();
 
             }
-            bool perf = t[0].steps.Length != 0 ? true : false;
             if (t[0].TimeLineClip == null && t[0].steps.Length < 1)
             {
                 SetSubStage();
@@ -1207,16 +1206,16 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     }
 
-    IEnumerator StagedMovingAuto2()
+    IEnumerator StagedMovingAuto()
     {
         while (true)
         {
-            stagedM = StartCoroutine(StagedMoving2());
+            stagedM = StartCoroutine(StagedMoving());
             yield return null;
         }
     }
 
-    IEnumerator StagedMoving2()
+    IEnumerator StagedMoving()
     {
         if (localCounter >= t[0].steps.Length)
         {
@@ -1254,7 +1253,7 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
     }
 
 
-    IEnumerator StagedMovingBack2()
+    IEnumerator StagedMovingBack()
     {
         if (localCounter >= t[0].steps.Length)
         {
@@ -1426,10 +1425,10 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     public void DisableObject3()
     {
-        GameObject t5 = t[0].ChangedObject;
-        if (t5)
+        GameObject objectToDisable = t[0].ChangedObject;
+        if (objectToDisable)
         {
-            t5.SetActive(false);
+            objectToDisable.SetActive(false);
         }
     }
 
@@ -1437,10 +1436,10 @@ public class TEV3 : MonoBehaviour // TaskEvent основной
 
     public void EnableObject3()
     {
-        GameObject t5 =  t[0].toChangeState;
-        if (t5)
+        GameObject objectToEnable = t[0].toChangeState;
+        if (objectToEnable)
         {
-            t5.SetActive(true);
+            objectToEnable.SetActive(true);
         }
     }
 

@@ -207,9 +207,7 @@ public class AuthScript : MonoBehaviour
                 clientUser.lastOnline = System.DateTime.Now.ToString();
                 string json = JsonUtility.ToJson(clientUser);
 
-                string u = Crypt.Encrypt(json, password);
-
-                File.WriteAllText(path, u);
+                File.WriteAllText(path, Crypt.Encrypt(json, password));
 
                 using (NpgsqlConnection conn1 = new NpgsqlConnection(connString))
                 {
@@ -278,7 +276,7 @@ public class AuthScript : MonoBehaviour
             StartCoroutine(HideStatus());
             return;
         }
-        bool switcher = false;
+        bool exists = false;
         User user = new User();
 
         user.userName = signUpName.text;
@@ -323,12 +321,12 @@ public class AuthScript : MonoBehaviour
                     Debug.Log(nr[0].ToString());
                     if (signUpName.text == nr[0].ToString() && signUpName != null && signUpName.text.Length > 0)
                     {
-                        switcher = true;
+                        exists = true;
                     }
                 }
                 nr.Close();
             }
-            if (switcher)
+            if (exists)
             {
                 Debug.Log("ALREADY");
                 statusText.text = "Account already exists";
@@ -407,9 +405,7 @@ public class AuthScript : MonoBehaviour
             user.lastOnline = System.DateTime.Now.ToString();
             string json = JsonUtility.ToJson(user);
 
-            string u = Crypt.Encrypt(json, password);
-
-            File.WriteAllText(path, u);
+            File.WriteAllText(path, Crypt.Encrypt(json, password));
 
             using (NpgsqlConnection conn = new NpgsqlConnection(connString))
             {

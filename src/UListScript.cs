@@ -37,10 +37,10 @@ public class UListScript : MonoBehaviour
         {
             // The decrypted text is parsed as JSON into a User, whose userName decides whether the
             // database is queried.
-            User admincuUser = JsonUtility.FromJson<User>(Crypt.Decrypt(File.ReadAllText(path), password));
-            if (admincuUser != null)
+            User currentUser = JsonUtility.FromJson<User>(Crypt.Decrypt(File.ReadAllText(path), password));
+            if (currentUser != null)
             {
-                if (admincuUser.userName == "admin")
+                if (currentUser.userName == "admin")
                 {
                     GetSqlData();
                 }

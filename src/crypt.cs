@@ -12,7 +12,7 @@ public static class Crypt
 
     public static string Encrypt(string plainText, string passPhrase)
     {
-        var saltStringBytes = Encoding.UTF8.GetBytes("SALT_PLACEHOLDER");
+        var ivBytes = Encoding.UTF8.GetBytes("SALT_PLACEHOLDER");
 
         var plainTextBytes = Encoding.UTF8.GetBytes(plainText);
 
@@ -21,7 +21,7 @@ public static class Crypt
             var keyBytes = password.GetBytes(Keysize / 8);
             using (var symmetricKey = new RijndaelManaged { Mode = CipherMode.CBC, Padding = PaddingMode.Zeros })
             {
-                var encryptor = symmetricKey.CreateEncryptor(keyBytes, saltStringBytes);
+                var encryptor = symmetricKey.CreateEncryptor(keyBytes, ivBytes);
                 using (var memoryStream = new MemoryStream())
                 using (var cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write))
                 {
@@ -38,20 +38,20 @@ public static class Crypt
 
     public static string Decrypt(string cipherText, string passPhrase)
     {
-        var saltStringBytes = Encoding.UTF8.GetBytes("SALT_PLACEHOLDER");
+        var ivBytes = Encoding.UTF8.GetBytes("SALT_PLACEHOLDER");
 
-        var cipherTextBytesWithSaltAndIv = Convert.FromBase64String(cipherText);
+        var cipherTextBytes = Convert.FromBase64String(cipherText);
 
         using (var password = new PasswordDeriveBytes(passPhrase, null))
         {
             var keyBytes = password.GetBytes(Keysize / 8);
             using (var symmetricKey = new RijndaelManaged { Mode = CipherMode.CBC, Padding = PaddingMode.Zeros })
             {
-                var decryptor = symmetricKey.CreateDecryptor(keyBytes, saltStringBytes);
-                using (var memoryStream = new MemoryStream(cipherTextBytesWithSaltAndIv))
+                var decryptor = symmetricKey.CreateDecryptor(keyBytes, ivBytes);
+                using (var memoryStream = new MemoryStream(cipherTextBytes))
                 using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
                 {
-                    var plainTextBytes = new byte[cipherTextBytesWithSaltAndIv.Length];
+                    var plainTextBytes = new byte[cipherTextBytes.Length];
                     var decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
                     memoryStream.Close();
                     cryptoStream.Close();

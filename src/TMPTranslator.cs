@@ -64,9 +64,9 @@ public class TMPTranslator : MonoBehaviour
         SetFont();
         for (int i = 0; i < MenuAllText.Length; i++)        //array with all the text that will be split into ID and the languages
         {
-            string[] StringArray = MenuAllText[i].Split(';');
-            MainMenuIDs[i] = StringArray[0];
-            currentLang[i] = StringArray[langInt+1];
+            string[] parts = MenuAllText[i].Split(';');
+            MainMenuIDs[i] = parts[0];
+            currentLang[i] = parts[langInt+1];
             
         }
         Translate();        //once done with that we go ahead and change that text
@@ -90,10 +90,10 @@ public class TMPTranslator : MonoBehaviour
             // the text set by an earlier one; components without a UUID keep their text.
             for (int i = 0; i < MainMenuIDs.Length; i++)
             {   
-                UUID uUID = txt.gameObject.GetComponent<UUID>();
-                if (uUID)
+                UUID uuid = txt.gameObject.GetComponent<UUID>();
+                if (uuid)
                 {
-                    if (uUID.ID == MainMenuIDs[i])
+                    if (uuid.ID == MainMenuIDs[i])
                     {
                         txt.text = currentLang[i];
 

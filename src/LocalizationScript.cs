@@ -95,21 +95,21 @@ public class LocalizationScript : MonoBehaviour
 
         if (statList.Count > 0)
         {
-            int lC = 0;
-            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/StatsPage.csv");
+            int newIndex = 0;
+            string[] fileLines = File.ReadAllLines("Assets/Resources/Lang2/StatsPage.csv");
             File.AppendAllText("Assets/Resources/Lang2/StatsPage.csv", Environment.NewLine);
-            string[] t = new string[(newStatList.Count + sT.Length)];
-            for (int l = 0; l < sT.Length; l++)
+            string[] lines = new string[(newStatList.Count + fileLines.Length)];
+            for (int l = 0; l < fileLines.Length; l++)
             {
-                t[l] = sT[l];
-                Debug.Log(sT[l]);
+                lines[l] = fileLines[l];
+                Debug.Log(fileLines[l]);
             }
-            for (int i = sT.Length; i < t.Length; i++)
+            for (int i = fileLines.Length; i < lines.Length; i++)
             {
-                t[i] = newStatList[lC];
-                lC++;
+                lines[i] = newStatList[newIndex];
+                newIndex++;
             }
-            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/StatsPage.csv", t);
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/StatsPage.csv", lines);
         }
     }
     void WriteTEV3ToTextAsset()
@@ -118,75 +118,75 @@ public class LocalizationScript : MonoBehaviour
 
         if (newMainTasksList.Count > 0)
         {
-            int lC = 0;
-            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/MainTasks.csv");
+            int newIndex = 0;
+            string[] fileLines = File.ReadAllLines("Assets/Resources/Lang2/MainTasks.csv");
             File.AppendAllText("Assets/Resources/Lang2/MainTasks.csv", Environment.NewLine);
-            string[] t = new string[(newMainTasksList.Count + sT.Length)];
-            for (int l = 0; l < sT.Length; l++)
+            string[] lines = new string[(newMainTasksList.Count + fileLines.Length)];
+            for (int l = 0; l < fileLines.Length; l++)
             {
-                t[l] = sT[l];
-                Debug.Log(sT[l]);
+                lines[l] = fileLines[l];
+                Debug.Log(fileLines[l]);
             }
-            for (int i = sT.Length; i < t.Length; i++)
+            for (int i = fileLines.Length; i < lines.Length; i++)
             {
-                t[i] = newMainTasksList[lC];
-                lC++;
+                lines[i] = newMainTasksList[newIndex];
+                newIndex++;
             }
-            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/MainTasks.csv", t);
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/MainTasks.csv", lines);
         }
         if (newSubTasksList.Count > 0)
         {
-            int lC = 0;
-            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/SubTasks.csv");
+            int newIndex = 0;
+            string[] fileLines = File.ReadAllLines("Assets/Resources/Lang2/SubTasks.csv");
             File.AppendAllText("Assets/Resources/Lang2/SubTasks.csv", Environment.NewLine);
-            string[] t = new string[(newSubTasksList.Count + sT.Length)];
-            for (int l = 0; l < sT.Length; l++)
+            string[] lines = new string[(newSubTasksList.Count + fileLines.Length)];
+            for (int l = 0; l < fileLines.Length; l++)
             {
-                t[l] = sT[l];
-                Debug.Log(sT[l]);
+                lines[l] = fileLines[l];
+                Debug.Log(fileLines[l]);
             }
-            for (int i = sT.Length; i < t.Length; i++)
+            for (int i = fileLines.Length; i < lines.Length; i++)
             {
-                t[i] = newSubTasksList[lC];
-                lC++;
+                lines[i] = newSubTasksList[newIndex];
+                newIndex++;
             }
-            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/SubTasks.csv", t);
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/SubTasks.csv", lines);
         }
         if (newInfoList.Count > 0)
         {
-            int lc = 0;
-            string[] st = File.ReadAllLines("Assets/Resources/Lang2/Info.csv");
+            int newIndex = 0;
+            string[] fileLines = File.ReadAllLines("Assets/Resources/Lang2/Info.csv");
             File.AppendAllText("Assets/Resources/Lang2/Info.csv", Environment.NewLine);
-            string[] tt = new string[(newInfoList.Count + st.Length)];
-            for (int l = 0; l < st.Length; l++)
+            string[] lines = new string[(newInfoList.Count + fileLines.Length)];
+            for (int l = 0; l < fileLines.Length; l++)
             {
-                tt[l] = st[l];
-                Debug.Log(st[l]);
+                lines[l] = fileLines[l];
+                Debug.Log(fileLines[l]);
             }
-            for (int i = st.Length; i < tt.Length; i++)
+            for (int i = fileLines.Length; i < lines.Length; i++)
             {
-                tt[i] = newInfoList[lc];
-                lc++;
+                lines[i] = newInfoList[newIndex];
+                newIndex++;
             }
-            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/Info.csv", tt);
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/Info.csv", lines);
         }
         if (newLogList.Count > 0)
         {
-            int lc = 0;
-            string[] st = File.ReadAllLines("Assets/Resources/Lang2/Log.csv");
+            int newIndex = 0;
+            string[] fileLines = File.ReadAllLines("Assets/Resources/Lang2/Log.csv");
             File.AppendAllText("Assets/Resources/Lang2/Log.csv", Environment.NewLine);
-            string[] tt = new string[(newLogList.Count + st.Length)];
-            for (int l = 0; l < st.Length; l++)
+            string[] lines = new string[(newLogList.Count + fileLines.Length)];
+            for (int l = 0; l < fileLines.Length; l++)
             {
-                tt[l] = st[l];
-                Debug.Log(st[l]);
+                lines[l] = fileLines[l];
+                Debug.Log(fileLines[l]);
             }
-            for (int i = st.Length; i < tt.Length; i++)
+            for (int i = fileLines.Length; i < lines.Length; i++)
             {
-                tt[i] = newLogList[lc];
-                lc++;
+                lines[i] = newLogList[newIndex];
+                newIndex++;
             }
-            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/Log.csv", tt);
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/Log.csv", lines);
         }
     }
     void WriteGMToTextAsset()
@@ -195,21 +195,21 @@ public class LocalizationScript : MonoBehaviour
 
         if (newGMList.Count > 0)
         {
-            int lC = 0;
-            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/GM.csv");
+            int newIndex = 0;
+            string[] fileLines = File.ReadAllLines("Assets/Resources/Lang2/GM.csv");
             File.AppendAllText("Assets/Resources/Lang2/GM.csv", Environment.NewLine);
-            string[] t = new string[(newGMList.Count + sT.Length)];
-            for (int l = 0; l < sT.Length; l++)
+            string[] lines = new string[(newGMList.Count + fileLines.Length)];
+            for (int l = 0; l < fileLines.Length; l++)
             {
-                t[l] = sT[l];
-                Debug.Log(sT[l]);
+                lines[l] = fileLines[l];
+                Debug.Log(fileLines[l]);
             }
-            for (int i = sT.Length; i < t.Length; i++)
+            for (int i = fileLines.Length; i < lines.Length; i++)
             {
-                t[i] = newGMList[lC];
-                lC++;
+                lines[i] = newGMList[newIndex];
+                newIndex++;
             }
-            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/GM.csv", t);
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/GM.csv", lines);
         }
     }
     void WriteMenuToTextAsset()
@@ -217,21 +217,21 @@ public class LocalizationScript : MonoBehaviour
         CreateMainMenuDictionary(MenuTextAsset);
         if (newMainMenuList.Count > 0)
         {
-            int lC = 0;
-            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/MainMenu.csv");
+            int newIndex = 0;
+            string[] fileLines = File.ReadAllLines("Assets/Resources/Lang2/MainMenu.csv");
             File.AppendAllText("Assets/Resources/Lang2/MainMenu.csv", Environment.NewLine);
-            string[] t = new string[(newMainMenuList.Count + sT.Length)];
-            for (int l = 0; l < sT.Length; l++)
+            string[] lines = new string[(newMainMenuList.Count + fileLines.Length)];
+            for (int l = 0; l < fileLines.Length; l++)
             {
-                t[l] = sT[l];
-                Debug.Log(sT[l]);
+                lines[l] = fileLines[l];
+                Debug.Log(fileLines[l]);
             }
-            for (int i = sT.Length; i < t.Length; i++)
+            for (int i = fileLines.Length; i < lines.Length; i++)
             {
-                t[i] = newMainMenuList[lC];
-                lC++;
+                lines[i] = newMainMenuList[newIndex];
+                newIndex++;
             }
-            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/MainMenu.csv", t);
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/MainMenu.csv", lines);
         }
     }
     void WriteTaskBarToTextAsset()
@@ -240,21 +240,21 @@ public class LocalizationScript : MonoBehaviour
         CreateTaskBarDictionary(TaskBarTextAsset);
         if (newTaskBarList.Count > 0)
         {
-            int lC = 0;
-            string[] sT = File.ReadAllLines("Assets/Resources/Lang2/TaskBarStatic.csv");
+            int newIndex = 0;
+            string[] fileLines = File.ReadAllLines("Assets/Resources/Lang2/TaskBarStatic.csv");
             File.AppendAllText("Assets/Resources/Lang2/TaskBarStatic.csv", Environment.NewLine);
-            string[] t = new string[(newTaskBarList.Count + sT.Length)];
-            for (int l = 0; l < sT.Length; l++)
+            string[] lines = new string[(newTaskBarList.Count + fileLines.Length)];
+            for (int l = 0; l < fileLines.Length; l++)
             {
-                t[l] = sT[l];
-                Debug.Log(sT[l]);
+                lines[l] = fileLines[l];
+                Debug.Log(fileLines[l]);
             }
-            for (int i = sT.Length; i < t.Length; i++)
+            for (int i = fileLines.Length; i < lines.Length; i++)
             {
-                t[i] = newTaskBarList[lC];
-                lC++;
+                lines[i] = newTaskBarList[newIndex];
+                newIndex++;
             }
-            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/TaskBarStatic.csv", t);
+            FileExt.WriteAllLinesBetter("Assets/Resources/Lang2/TaskBarStatic.csv", lines);
         }
     }
     private void CreateStatsDictionary(TextAsset t)
@@ -264,8 +264,8 @@ public class LocalizationScript : MonoBehaviour
         ReadStats(statSource);
 
         newStatList = new List<string>();
-        string[] mtasksArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
-        if (mtasksArray.Length == 1)
+        string[] statArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+        if (statArray.Length == 1)
         {
             for (int i = 0; i < statList.Count; i++)
             {
@@ -273,20 +273,20 @@ public class LocalizationScript : MonoBehaviour
             }
             return;
         }
-        if (statList.Count >= (mtasksArray.Length))
+        if (statList.Count >= (statArray.Length))
         {
-            for (int i = Array.FindAll(mtasksArray, l => l != "").Length; i < statList.Count; i++)
+            for (int i = Array.FindAll(statArray, l => l != "").Length; i < statList.Count; i++)
             {
                 newStatList.Add(statList[i]);
             }
         }
-        else if (statList.Count < (mtasksArray.Length - 1))
+        else if (statList.Count < (statArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in Array.FindAll(mtasksArray, l => l != ""))
+            foreach (var s in Array.FindAll(statArray, l => l != ""))
             {
-                string[] mainTaskParts = s.Split(';');
-                joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
+                string[] statParts = s.Split(';');
+                joinList.Add(statParts[0] + ";" + statParts[1] + ";");
             }
             for (int i = 0; i < statList.Count; i++)
             {
@@ -304,8 +304,8 @@ public class LocalizationScript : MonoBehaviour
         ReadTaskBar(taskBarContainer);
 
         newTaskBarList = new List<string>();
-        string[] mtasksArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
-        if (mtasksArray.Length == 1)
+        string[] taskBarArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+        if (taskBarArray.Length == 1)
         {
             for (int i = 0; i < taskBarList.Count; i++)
             {
@@ -313,20 +313,20 @@ public class LocalizationScript : MonoBehaviour
             }
             return;
         }
-        if (taskBarList.Count >= (mtasksArray.Length))
+        if (taskBarList.Count >= (taskBarArray.Length))
         {
-            for (int i = Array.FindAll(mtasksArray, l => l != "").Length; i < taskBarList.Count; i++)
+            for (int i = Array.FindAll(taskBarArray, l => l != "").Length; i < taskBarList.Count; i++)
             {
                 newTaskBarList.Add(taskBarList[i]);
             }
         }
-        else if (taskBarList.Count < (mtasksArray.Length - 1))
+        else if (taskBarList.Count < (taskBarArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in Array.FindAll(mtasksArray, l => l != ""))
+            foreach (var s in Array.FindAll(taskBarArray, l => l != ""))
             {
-                string[] mainTaskParts = s.Split(';');
-                joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
+                string[] taskBarParts = s.Split(';');
+                joinList.Add(taskBarParts[0] + ";" + taskBarParts[1] + ";");
             }
             for (int i = 0; i < taskBarList.Count; i++)
             {
@@ -344,8 +344,8 @@ public class LocalizationScript : MonoBehaviour
         ReadTextMenu(mainMenuContainer);
 
         newMainMenuList = new List<string>();
-        string[] mtasksArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
-        if (mtasksArray.Length == 1)
+        string[] mainMenuArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+        if (mainMenuArray.Length == 1)
         {
             for (int i = 0; i < mainMenuList.Count; i++)
             {
@@ -353,20 +353,20 @@ public class LocalizationScript : MonoBehaviour
             }
             return;
         }
-        if (mainMenuList.Count >= (mtasksArray.Length))
+        if (mainMenuList.Count >= (mainMenuArray.Length))
         {
-            for (int i = Array.FindAll(mtasksArray, l => l != "").Length; i < mainMenuList.Count; i++)
+            for (int i = Array.FindAll(mainMenuArray, l => l != "").Length; i < mainMenuList.Count; i++)
             {
                 newMainMenuList.Add(mainMenuList[i]);
             }
         }
-        else if (mainMenuList.Count < (mtasksArray.Length - 1))
+        else if (mainMenuList.Count < (mainMenuArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in Array.FindAll(mtasksArray, l => l != ""))
+            foreach (var s in Array.FindAll(mainMenuArray, l => l != ""))
             {
-                string[] mainTaskParts = s.Split(';');
-                joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
+                string[] mainMenuParts = s.Split(';');
+                joinList.Add(mainMenuParts[0] + ";" + mainMenuParts[1] + ";");
             }
             for (int i = 0; i < mainMenuList.Count; i++)
             {
@@ -528,8 +528,8 @@ public class LocalizationScript : MonoBehaviour
         ReadGM();
 
         newGMList = new List<string>();
-        string[] mtasksArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
-        if (mtasksArray.Length == 1)
+        string[] GMArray = t.text.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None);
+        if (GMArray.Length == 1)
         {
             for (int i = 0; i < GMList.Count; i++)
             {
@@ -537,20 +537,20 @@ public class LocalizationScript : MonoBehaviour
             }
             return;
         }
-        if (GMList.Count >= (mtasksArray.Length - 1))
+        if (GMList.Count >= (GMArray.Length - 1))
         {
-            for (int i = Array.FindAll(mtasksArray, l => l != "").Length; i < GMList.Count; i++)
+            for (int i = Array.FindAll(GMArray, l => l != "").Length; i < GMList.Count; i++)
             {
                 newGMList.Add(GMList[i]);
             }
         }
-        else if (GMList.Count < (mtasksArray.Length - 1))
+        else if (GMList.Count < (GMArray.Length - 1))
         {
             List<string> joinList = new List<string>();
-            foreach (var s in Array.FindAll(mtasksArray, l => l != ""))
+            foreach (var s in Array.FindAll(GMArray, l => l != ""))
             {
-                string[] mainTaskParts = s.Split(';');
-                joinList.Add(mainTaskParts[0] + ";" + mainTaskParts[1] + ";");
+                string[] GMParts = s.Split(';');
+                joinList.Add(GMParts[0] + ";" + GMParts[1] + ";");
             }
             for (int i = 0; i < GMList.Count; i++)
             {

@@ -40,8 +40,8 @@ public class CourseButtonsTranslator : MonoBehaviour
         SetFonts();
         for (int i = 0; i < lines.Length; i++)
         {
-            string[] currentLines = lines[i].Split(new char[] { ';' });
-            currentDictionary[i] = currentLines[langInt+1];
+            string[] parts = lines[i].Split(new char[] { ';' });
+            currentDictionary[i] = parts[langInt+1];
         }
         Translate();
     }
